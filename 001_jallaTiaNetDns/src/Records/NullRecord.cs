@@ -1,0 +1,6 @@
+namespace jallaTia.Net.Dns.Records
+{
+	public class NullRecord : ResourceRecord	{
+		public NullRecord() {}
+	}
+}

@@ -1,0 +1,49 @@
+/// <summary>
+/// Orders collections by their Domain, ignoring case; a null collection sorts first.
+/// </summary>
+internal class MXServerCollectionComparer : System.Collections.IComparer
+{
+    [System.Runtime.CompilerServices.SpecialName]
+    public static MXServerCollectionComparer GetInstance()
+    {
+        return instance;
+    }
+
+    
+    public MXServerCollectionComparer()
+    {
+    }
+
+    
+    int System.Collections.IComparer.Compare(object a, object b)
+    {
+        return this.Compare((jallaTia.Net.Mail.MXValidate.MXServerCollection) a, (jallaTia.Net.Mail.MXValidate.MXServerCollection) b);
+    }
+
+
+    
+    public int Compare(jallaTia.Net.Mail.MXValidate.MXServerCollection a, jallaTia.Net.Mail.MXValidate.MXServerCollection b)
+    {
+        // The object casts force a reference comparison, so null checks do not depend on any
+        // equality overload.
+        if ((object) a == null)
+        {
+            if ((object) b == null)
+            {
+                return 0;
+            }
+            else
+            {
+                return -1;
+            }
+        }
+        if ((object) b == null)
+        {
+            return 1;
+        }
+        // Two collections for the same domain in different case compare as 0.
+        return string.Compare(a.Domain, b.Domain, true, EndPointResolver.Culture);
+    }
+
+    private static MXServerCollectionComparer instance = new MXServerCollectionComparer();
+}
