@@ -1,8 +1,10 @@
 using System;
 using jallaTia.Net.Dns;
 using jallaTia.Net.Dns.Records;
+using jallaTia.Net.Mail.MXValidate;
 
-// Resolves a name and type against the given dns servers and prints the records.
+// Resolves a name and type against the given dns servers and prints the records;
+// for MX, also the domain's MX servers with their addresses as XML (MXServerCollection).
 // usage: DnsLookup.exe NAME [TYPE] [SERVER[:PORT] ...] [--tcp]
 internal static class Program
 {
@@ -34,6 +36,15 @@ internal static class Program
 		Print("answer", resolver.Answers);
 		Print("authority", resolver.Authorities);
 		Print("additional", resolver.Additionals);
+
+		if (type == QueryType.MX)
+		{
+			MXServerCollection mxServers = new MXServerCollection();
+			mxServers.Domain = args[0];
+			mxServers.Add((MXRecord[])resolver.SelectRecordsOf(QueryType.MX).ToArray(typeof(MXRecord)), resolver, true);
+			mxServers.Sort();
+			Console.WriteLine(mxServers.ToString());
+		}
 		return 0;
 	}
 

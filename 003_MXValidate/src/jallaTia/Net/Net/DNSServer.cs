@@ -1,0 +1,58 @@
+namespace jallaTia.Net.Net
+{
+    using System;
+    using System.IO;
+    using System.Xml.Serialization;
+
+    /// <summary>
+    /// A dns server a lookup asked, as "host" or "host:port".
+    /// </summary>
+    public class DNSServer
+    {
+        public DNSServer()
+        {
+        }
+
+        public DNSServer(string address)
+        {
+            this.address = address;
+        }
+
+        [XmlAttribute("address")]
+        public string Address
+        {
+            get
+            {
+                return address;
+            }
+            set
+            {
+                address = value;
+            }
+        }
+
+        private string address;
+    }
+
+    /// <summary>
+    /// Turns objects into XML text and back through the framework's XmlSerializer.
+    /// </summary>
+    public sealed class Serializer
+    {
+        private Serializer()
+        {
+        }
+
+        public static string Serialize(object value)
+        {
+            StringWriter writer = new StringWriter();
+            new XmlSerializer(value.GetType()).Serialize(writer, value);
+            return writer.ToString();
+        }
+
+        public static object Deserialize(Type type, string xml)
+        {
+            return new XmlSerializer(type).Deserialize(new StringReader(xml));
+        }
+    }
+}
