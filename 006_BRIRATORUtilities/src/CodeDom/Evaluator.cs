@@ -127,9 +127,9 @@ namespace BRIRATOR.Utilities.CodeDom
 				ICodeCompiler compiler = codeProvider.CreateCompiler();
 				{
 					CompilerParameters compilerparams = new CompilerParameters();
-					compilerparams.ReferencedAssemblies.Add("system.dll");
-					compilerparams.ReferencedAssemblies.Add("system.data.dll");
-					compilerparams.ReferencedAssemblies.Add("system.xml.dll");
+					compilerparams.ReferencedAssemblies.Add("System.dll");
+					compilerparams.ReferencedAssemblies.Add("System.Data.dll");
+					compilerparams.ReferencedAssemblies.Add("System.Xml.dll");
 
 					// Add all the loaded assemblies to the reference list. Some assemblies
 					// have no physical location (they are dynamically emitted); they can

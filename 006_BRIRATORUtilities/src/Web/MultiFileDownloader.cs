@@ -341,15 +341,6 @@ namespace BRIRATOR.Utilities.Web
 					m_orphans.Add( state.Segment );			//Tell the downloader that this segment could not be downloaded, and we will use another thread to download
 															//the remaining bytes of this segment (the segment is now an orphan - waiting for someone else to adopt him)
 															//Orphan := a child whose parents are dead, I'll wait for someone to adopt him. :) 
-					
-					//Find another thread that is downloading
-					state.Segment--;
-					// Walks down the segment indices looking for one still reading, so reading
-					// carries on after this request failed.
-					while ( !m_segments[state.Segment].IsDownloading && m_segments[state.Segment].Buffer.Count > 0 )
-						state.Segment--;
-				
-					m_segments[state.Segment].Stream.BeginRead( m_segments[state.Segment].TempBuffer, 0, m_segments[state.Segment].TempBuffer.Length, new AsyncCallback( DownloadCallback ), state.Segment );
 				}
 			}
 		}
@@ -370,21 +361,9 @@ namespace BRIRATOR.Utilities.Web
 				FireProgressEvent();
 
 				// When paused or stopped no new read is issued; Resume restarts reads later.
+				// Each segment reads its own stream, one read at a time.
 				if ( m_status == DownloaderStatus.Downloading )
 				{
-					if ( m_segments.Count > 1 )
-					{
-						if ( ++seg == m_segments.Count )
-							seg = 0;
-
-						// Round-robin: move to the next segment that is still reading or has not
-						// received anything yet, skipping orphans, so reads rotate across the
-						// mirrors.
-						while ( !m_segments[seg].IsDownloading && m_segments[seg].Buffer.Count > 0 || m_orphans.Contains( seg ) )
-							if ( ++seg == m_segments.Count )
-								seg = 0;
-					}
-
 					m_segments[seg].Stream.BeginRead( m_segments[seg].TempBuffer, 0, m_segments[seg].TempBuffer.Length, new AsyncCallback( DownloadCallback ), seg );
 				}
 			}
@@ -394,7 +373,6 @@ namespace BRIRATOR.Utilities.Web
 				m_segments[seg].Stream = System.IO.Stream.Null;
 
 				bool bIsFinished = true;
-				int nNewSeg = -1;
 
 				if ( m_orphans.Count > 0 )
 				{
@@ -414,18 +392,15 @@ namespace BRIRATOR.Utilities.Web
 					m_orphans.RemoveAt( 0 );
 					request.BeginGetResponse( new AsyncCallback( GetResponseCallback ), state );
 
-					// Marks that a new request was started for the orphan, so the rotation below
-					// does not also start a read.
-					nNewSeg = state.Segment; //Use nNewSeg to prevent behaviour from below when we really want A New segment!
-
 					bIsFinished = false;
 				}
 
 				if ( bIsFinished ) //When all streams are completely finished (relax means no more work to do - no new requests - just continue on with finishing tasks)
 				{
+					// A segment whose request has not answered yet has no stream; only Stream.Null marks a finished one.
 					foreach ( Segment segment in m_segments )
 					{
-						if ( segment.IsDownloading )
+						if ( segment.Stream != System.IO.Stream.Null )
 						{
 							bIsFinished = false;
 							break;
@@ -444,19 +419,6 @@ namespace BRIRATOR.Utilities.Web
 					
 					if ( Finished != null )
 						Finished( this, EventArgs.Empty );
-				}
-				else if ( nNewSeg == -1 )
-				{
-					//Now find another thread we can share with
-					
-					if ( ++seg == m_segments.Count )
-						seg = 0;
-
-					while ( !m_segments[seg].IsDownloading && m_segments[seg].Buffer.Count > 0 )
-						if ( ++seg == m_segments.Count )
-							seg = 0;
-
-					m_segments[seg].Stream.BeginRead( m_segments[seg].TempBuffer, 0, m_segments[seg].TempBuffer.Length, new AsyncCallback( DownloadCallback ), seg );
 				}
 			}
 		}
@@ -570,6 +532,9 @@ namespace BRIRATOR.Utilities.Web
 						m_segments.Add( segment );
 					}
 
+					// Status is Downloading before the first response arrives, so the first reads go on.
+					m_status = DownloaderStatus.Downloading;
+
 					//Start all segments aka threads!
 					for ( int i = 0; i < m_segments.Count; i++ ) //Create a new thread/segment - that is just what a request is! - for each range and send it to get downloaded to memory...
 					{ //the downloading is threaded when BeginGetResponse is complete (a new thread is created for downloading another range)
@@ -582,9 +547,6 @@ namespace BRIRATOR.Utilities.Web
 						state.Segment = i;
 						request.BeginGetResponse( new AsyncCallback( GetResponseCallback ), state );
 					}
-
-					// Status becomes Downloading only after all requests are queued.
-					m_status = DownloaderStatus.Downloading;
 				}
 			}
 
@@ -629,7 +591,7 @@ namespace BRIRATOR.Utilities.Web
 					{
 						//Don't re-add buffer orphans...
 						if ( m_orphans.Contains( i ) )
-							break;
+							continue;
 
 						//If the session was stopped we need to create a range request because Stop closed the response streams...
 						if( isStop )

@@ -1,0 +1,11 @@
+namespace BRIRATOR.Utilities.CodeDom
+{
+	/// <summary>
+	/// Language an Evaluator expression is written in.
+	/// </summary>
+	public enum EvaluatorLanguage
+	{
+		CSharp,
+		VBNet
+	}
+}
