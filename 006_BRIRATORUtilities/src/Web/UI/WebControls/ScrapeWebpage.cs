@@ -86,7 +86,9 @@ namespace BRIRATOR.Utilities.Web.UI.WebControls
 			
 				StreamReader read = new StreamReader(response.GetResponseStream());
 
-				return read.ReadToEnd();
+				string contents = read.ReadToEnd();
+				response.Close();
+				return contents;
 			} 
 			else 
 			{

@@ -1,0 +1,2 @@
+<%@ Control Language="C#" %>
+<span class="skin">Hello, <asp:Label ID="name" runat="server" />!</span>
