@@ -12,6 +12,7 @@ namespace BRIRATOR.Utilities.Windows.Forms
 		public DummyWindowWithEvent()
 		{
 			CreateParams cp = new CreateParams();
+			cp.Caption = string.Empty; // Mono's X11 driver cannot title a window with a null caption
 			CreateHandle( cp );
 		}
 

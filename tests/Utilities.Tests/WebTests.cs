@@ -1,0 +1,216 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Web.UI.WebControls;
+using BRIRATOR.Utilities.Web;
+using BRIRATOR.Utilities.Web.UI.WebControls;
+using Xunit;
+
+public class WebTests : IClassFixture<WebHosts>
+{
+	private readonly WebHosts hosts;
+
+	public WebTests(WebHosts hosts) { this.hosts = hosts; }
+
+	private static string Send(string url, string cookie, string fileName, string contentType, byte[] file, out HttpWebResponse response)
+	{
+		HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
+		request.AllowAutoRedirect = false;
+		request.Timeout = 60000;
+		if (cookie != null) request.Headers["Cookie"] = cookie;
+		if (file != null)
+		{
+			string viewState = Regex.Match(Get(url), "id=\"__VIEWSTATE\" value=\"([^\"]*)\"").Groups[1].Value;
+			string boundary = "b" + Guid.NewGuid().ToString("N");
+			MemoryStream body = new MemoryStream();
+			byte[] head = Encoding.ASCII.GetBytes("--" + boundary + "\r\nContent-Disposition: form-data; name=\"__VIEWSTATE\"\r\n\r\n" + viewState +
+				"\r\n--" + boundary + "\r\nContent-Disposition: form-data; name=\"send\"\r\n\r\nSend\r\n--" + boundary +
+				"\r\nContent-Disposition: form-data; name=\"upload\"; filename=\"" + fileName + "\"\r\nContent-Type: " + contentType + "\r\n\r\n");
+			byte[] tail = Encoding.ASCII.GetBytes("\r\n--" + boundary + "--\r\n");
+			body.Write(head, 0, head.Length);
+			body.Write(file, 0, file.Length);
+			body.Write(tail, 0, tail.Length);
+			request.Method = "POST";
+			request.ContentType = "multipart/form-data; boundary=" + boundary;
+			using (Stream s = request.GetRequestStream()) body.WriteTo(s);
+		}
+		response = (HttpWebResponse)request.GetResponse();
+		using (StreamReader reader = new StreamReader(response.GetResponseStream())) return reader.ReadToEnd();
+	}
+
+	private static string Get(string url)
+	{
+		HttpWebResponse response;
+		return Send(url, null, null, null, null, out response);
+	}
+
+	private static string Squeeze(string html) { return Regex.Replace(html, "\\s+", " "); }
+
+	[Fact]
+	public void PageRendersTheControls()
+	{
+		string page = Squeeze(Get(hosts.Site + "Default.aspx"));
+
+		Assert.Contains("<meta name=\"description\" content=\"BRIRATOR.Utilities example\" />", page);
+		Assert.Contains("<iframe name=\"frame\" src=\"Scraped.html\" width=\"300px\" height=\"60px\">", page);
+		Assert.Contains("<embed src=\"movie.swf\"", page);
+		Assert.Contains("<span id=\"siv\"></span><script language=\"javascript\">document.all.siv.scrollIntoView();</script>", page);
+		Assert.Contains("<option value=\"r\" style=\"color: red\"> red </option>", page);
+		Assert.Contains("<option value=\"c\" title=\"round\"> circle </option>", page);
+		Assert.Contains("<select name=\"byText\" id=\"byText\"> <option value=\"3\"> apple </option><option value=\"2\"> fig </option><option value=\"1\"> pear", page);
+		Assert.Contains("id=\"byValueDesc\"> <option value=\"3\"> apple </option><option value=\"2\"> fig </option><option value=\"1\"> pear", page);
+		Assert.Matches("unsorted_0\">pear.*unsorted_1\">apple.*unsorted_2\">fig", page);
+		Assert.Matches("byTextDesc_0\">pear.*byTextDesc_1\">fig.*byTextDesc_2\">apple", page);
+		Assert.Matches("<td>Lovelace, Ada</td><td><table .*<i>engine</i>.*<i>notes</i>", page);
+		Assert.Contains("<span class=\"skin\">Hello, <span id=\"ctl04_ctl00_name\">skinned world</span>!</span>", page);
+		Assert.Contains("<span id=\"scrape\"><p id=\"scraped\">A page served on loopback.</p> </span>", page);
+		Assert.Contains("<span id=\"self\">" + hosts.Site + "Default.aspx</span>", page);
+	}
+
+	[Fact]
+	public void FileValidatorsAllowAndRefuseAPostedFile()
+	{
+		HttpWebResponse response;
+		string allowed = Send(hosts.Site + "Default.aspx", null, "fine.txt", "text/plain", Encoding.ASCII.GetBytes("OK fine"), out response);
+		Assert.DoesNotContain("color:Red", allowed);
+
+		string refused = Send(hosts.Site + "Default.aspx", null, "big.bin", "application/octet-stream", new byte[500], out response);
+		foreach (string message in new[] { "file too large", "extension refused", "content type refused", "contents refused" })
+			Assert.Contains(message, refused);
+	}
+
+	[Fact]
+	public void CheckNewRemembersTheLastVisitInACookie()
+	{
+		HttpWebResponse response;
+		Assert.Contains("<span id=\"isNew\">True</span>", Send(hosts.Site + "Default.aspx", null, null, null, null, out response));
+		Cookie lastVisit = response.Cookies["LastVisit"] ?? new Cookie("LastVisit", Regex.Match(response.Headers["Set-Cookie"], "LastVisit=([^;]*)").Groups[1].Value);
+
+		Assert.Contains("<span id=\"isNew\">False</span>", Send(hosts.Site + "Default.aspx", "LastVisit=" + lastVisit.Value, null, null, null, out response));
+	}
+
+	[Fact]
+	public void NavigateRedirectsAndRedirectReadsTheLocation()
+	{
+		HttpWebResponse response;
+		Send(hosts.Site + "Default.aspx?go=1&x=y", null, null, null, null, out response);
+		Assert.Equal(HttpStatusCode.Found, response.StatusCode);
+
+		Uri target = Redirect.GetRedirectUri(new Uri(hosts.Site + "Default.aspx?go=1&x=y"));
+		Assert.Equal(hosts.Site + "Default.aspx", target.GetLeftPart(UriPartial.Path));
+		Assert.Equal(new[] { "page=2", "x=y" }, target.Query.TrimStart('?').Split('&').OrderBy(p => p));
+		Assert.Null(Redirect.GetRedirectUri(new Uri(hosts.Site + "Scraped.html")));
+	}
+
+	private MultiFileDownloader Start(byte[] file, out ManualResetEvent finished, out int[] progressEvents, params string[] mirrors)
+	{
+		string name = Guid.NewGuid().ToString("N");
+		File.WriteAllBytes(Path.Combine(hosts.Files, name), file);
+		ManualResetEvent done = finished = new ManualResetEvent(false);
+		int[] progress = progressEvents = new int[1];
+		MultiFileDownloader downloader = new MultiFileDownloader();
+		foreach (string mirror in mirrors) downloader.Sources.Add(mirror + name);
+		downloader.Finished += delegate { done.Set(); };
+		downloader.UpdateProgress += delegate(double percent) { Assert.InRange(percent, 0, 100); Interlocked.Increment(ref progress[0]); };
+		downloader.Download();
+		return downloader;
+	}
+
+	[Fact]
+	public void DownloadsOneFileFromMirrorsAndRefetchesADeadMirrorsSegment()
+	{
+		byte[] file = new byte[1000001];
+		new Random(1).NextBytes(file);
+		ManualResetEvent finished;
+		int[] progress;
+		MultiFileDownloader downloader = Start(file, out finished, out progress, hosts.MirrorA, "http://127.0.0.1:" + WebHosts.FreePort() + "/", hosts.MirrorB);
+
+		Assert.True(finished.WaitOne(60000));
+		Assert.Equal(DownloaderStatus.Ready, downloader.Status);
+		Assert.Equal(file.Length, downloader.FileSize);
+		Assert.Equal(file, downloader.Data);
+		Assert.Equal(2, downloader.Sources.Count);
+		Assert.True(progress[0] > 0);
+	}
+
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void PausedOrStoppedDownloadsResume(bool stop)
+	{
+		byte[] file = new byte[3000000];
+		new Random(2).NextBytes(file);
+		ManualResetEvent finished;
+		int[] progress;
+		MultiFileDownloader downloader = Start(file, out finished, out progress, hosts.MirrorA, hosts.MirrorB);
+
+		for (int i = 0; i < 500 && progress[0] == 0; i++) Thread.Sleep(10);
+		downloader.Pause();
+		if (stop) downloader.Stop();
+		Thread.Sleep(500);
+		int at = progress[0];
+		Thread.Sleep(300);
+		Assert.Equal(at, progress[0]);
+		Assert.Equal(stop ? DownloaderStatus.Stopped : DownloaderStatus.Paused, downloader.Status);
+		Assert.Empty(downloader.Data);
+
+		downloader.Resume();
+		Assert.True(finished.WaitOne(60000));
+		Assert.Equal(file, downloader.Data);
+	}
+
+	[Fact]
+	public void DownloadWithoutSourcesIsRefused()
+	{
+		Assert.Throws<InvalidOperationException>(() => new MultiFileDownloader().Download());
+	}
+}
+
+public class UrlTests
+{
+	[Fact]
+	public void UrlBuilderReadsChangesAndWritesTheQueryString()
+	{
+		UrlBuilder url = new UrlBuilder("http://example.test/app/list.aspx?page=1&Sort=name&flag");
+
+		Assert.Equal("1", url.QueryString["page"]);
+		Assert.Equal("name", url.QueryString["sort"]);
+		Assert.Equal(string.Empty, url.QueryString["flag"]);
+		Assert.Equal("list.aspx", url.PageName);
+
+		url.QueryString["page"] = "2";
+		url.QueryString.Remove("flag");
+		url.PageName = "detail.aspx";
+		string written = url.ToString();
+		Assert.StartsWith("http://example.test/app/detail.aspx?", written);
+		Assert.Equal(new[] { "page=2", "sort=name" }, new Uri(written).Query.TrimStart('?').Split('&').OrderBy(p => p));
+
+		url.QueryString.Clear();
+		Assert.Equal("http://example.test/app/detail.aspx", url.ToString());
+	}
+
+	private class Sorted : ISortedListControl
+	{
+		public ListSortMode SortMode { get; set; }
+		public ListSortDirection SortDirection { get; set; }
+	}
+
+	[Fact]
+	public void ListItemComparerSortsByTextOrValueInEitherDirection()
+	{
+		ListItem a = new ListItem("apple", "2"), b = new ListItem("banana", "1");
+		Sorted owner = new Sorted { SortMode = ListSortMode.Text };
+		ListItemComparer comparer = new ListItemComparer(owner);
+
+		Assert.True(comparer.Compare(a, b) < 0);
+		owner.SortMode = ListSortMode.Value;
+		Assert.True(comparer.Compare(a, b) > 0);
+		owner.SortDirection = ListSortDirection.Desc;
+		Assert.True(comparer.Compare(a, b) < 0);
+		Assert.Equal(0, comparer.Compare(a, new ListItem("other", "2")));
+	}
+}
