@@ -1,6 +1,4 @@
 using System;
-using BRIRATOR.Utilities.Exceptions;
-using BRIRATOR.Utilities.IO;
 using BRIRATOR.Utilities.Text;
 using AppContext = BRIRATOR.QualiLook.Application.AppContext;
 using BRIRATOR.QualiLook.Application.Configuration;
