@@ -82,7 +82,7 @@ public class ResolverTests : IClassFixture<Dnsmasq>
 	[Fact]
 	public void ServerThatDoesNotAnswerIsReportedAndTheNextOneIsAsked()
 	{
-		string dead = "127.0.0.1:" + Dnsmasq.FreePort();
+		string dead = "127.0.0.1:" + Ports.FreePort();
 		DnsResolver r = Resolver(dead);
 		r.Timeout = 300;
 		int raised = 0;

@@ -25,10 +25,7 @@ public sealed class Hosts : IDisposable
 	public Hosts()
 	{
 		Directory.CreateDirectory(Dir);
-		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-		listener.Start();
-		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-		listener.Stop();
+		int port = Ports.FreePort();
 		Connection = "Server=127.0.0.1," + port + ";User ID=sa;Password=secret;Pooling=false";
 		sql = Process.Start(new ProcessStartInfo("mono", "SqlServerStandIn.exe 127.0.0.1 " + port + " " + Path.Combine(Dir, "catalog.xml") + " sa secret")
 			{ WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory, UseShellExecute = false, RedirectStandardOutput = true });

@@ -13,7 +13,7 @@ public sealed class Dnsmasq : IDisposable
 
 	public Dnsmasq()
 	{
-		Port = FreePort();
+		Port = Ports.FreePort();
 		process = Process.Start(new ProcessStartInfo("dnsmasq",
 			"--no-daemon --bind-interfaces --listen-address=127.0.0.1 --port=" + Port +
 			" --no-resolv --no-hosts --conf-file=/dev/null --pid-file= --user=root --local-ttl=60" +
@@ -24,23 +24,8 @@ public sealed class Dnsmasq : IDisposable
 			" --txt-record=example.test,\"v=spf1 -all\" --srv-host=_sip._tcp.example.test,sip.example.test,5060,1,5" +
 			" --cname=alias.example.test,www.example.test --dns-rr=odd.example.test,99,0A0B0C")
 			{ UseShellExecute = false, RedirectStandardError = true });
-		for (int i = 0; i < 50 && !Listening(); i++)
+		for (int i = 0; i < 50 && !Ports.Listening(Port); i++)
 			Thread.Sleep(100);
-	}
-
-	public static int FreePort()
-	{
-		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-		listener.Start();
-		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-		listener.Stop();
-		return port;
-	}
-
-	private bool Listening()
-	{
-		try { using (TcpClient client = new TcpClient("127.0.0.1", Port)) return true; }
-		catch (SocketException) { return false; }
 	}
 
 	public void Dispose()

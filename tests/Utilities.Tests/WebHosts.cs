@@ -21,7 +21,7 @@ public sealed class WebHosts : IDisposable
 		Files = Path.Combine(dir, "files");
 		Directory.CreateDirectory(Path.Combine(dir, "logs"));
 		Directory.CreateDirectory(Files);
-		int cgi = FreePort(), web = FreePort(), a = FreePort(), b = FreePort();
+		int cgi = Ports.FreePort(), web = Ports.FreePort(), a = Ports.FreePort(), b = Ports.FreePort();
 		Site = "http://127.0.0.1:" + web + "/";
 		MirrorA = "http://127.0.0.1:" + a + "/";
 		MirrorB = "http://127.0.0.1:" + b + "/";
@@ -34,22 +34,7 @@ public sealed class WebHosts : IDisposable
 			{ WorkingDirectory = site, UseShellExecute = false, RedirectStandardOutput = true });
 		nginx = Process.Start(new ProcessStartInfo("nginx", "-p " + dir + " -c " + dir + "/nginx.conf") { UseShellExecute = false });
 		foreach (int port in new[] { cgi, web, a, b })
-			for (int i = 0; i < 100 && !Listening(port); i++) Thread.Sleep(100);
-	}
-
-	public static int FreePort()
-	{
-		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-		listener.Start();
-		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-		listener.Stop();
-		return port;
-	}
-
-	private static bool Listening(int port)
-	{
-		try { using (new TcpClient("127.0.0.1", port)) return true; }
-		catch (SocketException) { return false; }
+			for (int i = 0; i < 100 && !Ports.Listening(port); i++) Thread.Sleep(100);
 	}
 
 	public void Dispose()

@@ -127,7 +127,7 @@ public class WebTests : IClassFixture<WebHosts>
 		new Random(1).NextBytes(file);
 		ManualResetEvent finished;
 		int[] progress;
-		MultiFileDownloader downloader = Start(file, out finished, out progress, hosts.MirrorA, "http://127.0.0.1:" + WebHosts.FreePort() + "/", hosts.MirrorB);
+		MultiFileDownloader downloader = Start(file, out finished, out progress, hosts.MirrorA, "http://127.0.0.1:" + Ports.FreePort() + "/", hosts.MirrorB);
 
 		Assert.True(finished.WaitOne(60000));
 		Assert.Equal(DownloaderStatus.Ready, downloader.Status);
