@@ -35,7 +35,6 @@ internal static class Program
 			Console.Error.WriteLine("usage: installutil [/u] [/key=value ...] ASSEMBLY");
 			return 2;
 		}
-		context.Parameters["assemblypath"] = assemblyPath;
 		string stateFile = Path.ChangeExtension(assemblyPath, ".InstallState");
 		Hashtable states = uninstall && File.Exists(stateFile) ? Read(stateFile) : new Hashtable();
 

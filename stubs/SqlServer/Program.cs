@@ -299,42 +299,20 @@ internal static class Program
 		}
 	}
 
-	// Reads a parameter's TYPE_INFO and value: the character types and INTN, as text.
+	// Reads a parameter's TYPE_INFO and value: an NVARCHAR of up to 4000 characters, as the
+	// installer's procedures take.
 	private static string ReadValue(byte[] message, ref int at)
 	{
 		int type = message[at++];
-		if (type == 0x26)
-		{
-			at++;
-			int length = message[at++];
-			long number = 0;
-			for (int i = length - 1; i >= 0; i--) number = (number << 8) | message[at + i];
-			at += length;
-			return length == 0 ? null : number.ToString();
-		}
-		if (type != 0xE7 && type != 0xA7 && type != 0xEF && type != 0xAF)
-			throw new SqlError(8016, "The stand-in takes character and integer parameters only (type 0x" + type.ToString("X2") + ").");
-		Encoding encoding = type == 0xE7 || type == 0xEF ? Encoding.Unicode : Encoding.Default;
 		int maxLength = BitConverter.ToUInt16(message, at);
+		if (type != 0xE7 || maxLength == 0xFFFF)
+			throw new SqlError(8016, "The stand-in takes NVARCHAR parameters of up to 4000 characters only (type 0x" + type.ToString("X2") + ").");
 		at += 2 + 5;
-		MemoryStream value = new MemoryStream();
-		if (maxLength == 0xFFFF)
-		{
-			if (BitConverter.ToUInt64(message, at) == ulong.MaxValue) { at += 8; return null; }
-			at += 8;
-			for (int chunk; (chunk = BitConverter.ToInt32(message, at)) != 0; at += 4 + chunk)
-				value.Write(message, at + 4, chunk);
-			at += 4;
-		}
-		else
-		{
-			int length = BitConverter.ToUInt16(message, at);
-			at += 2;
-			if (length == 0xFFFF) return null;
-			value.Write(message, at, length);
-			at += length;
-		}
-		return encoding.GetString(value.ToArray());
+		int length = BitConverter.ToUInt16(message, at);
+		at += 2;
+		if (length == 0xFFFF) return null;
+		at += length;
+		return Encoding.Unicode.GetString(message, at - length, length);
 	}
 
 	private static XmlDocument Load()

@@ -5,33 +5,13 @@ namespace jallaTia.Net.Net
     using System.Xml.Serialization;
 
     /// <summary>
-    /// A dns server a lookup asked, as "host" or "host:port".
+    /// A dns server a lookup asked; MXServerCollection.DNSServers holds them.
     /// </summary>
     public class DNSServer
     {
         public DNSServer()
         {
         }
-
-        public DNSServer(string address)
-        {
-            this.address = address;
-        }
-
-        [XmlAttribute("address")]
-        public string Address
-        {
-            get
-            {
-                return address;
-            }
-            set
-            {
-                address = value;
-            }
-        }
-
-        private string address;
     }
 
     /// <summary>
