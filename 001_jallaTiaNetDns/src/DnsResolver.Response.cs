@@ -30,6 +30,11 @@ namespace jallaTia.Net.Dns
 				this.responseQuestions[i] = new DnsQuestion(name, type, queryClass);
 			}
 
+			// Only the records of the response read last stay: an earlier server's answer goes.
+			this.answers.Clear();
+			this.authorities.Clear();
+			this.additionals.Clear();
+
 			ReadRecords(response, ref position, this.responseHeader.ANCount, this.answers);
 			ReadRecords(response, ref position, this.responseHeader.NSCount, this.authorities);
 			ReadRecords(response, ref position, this.responseHeader.ARCount, this.additionals);

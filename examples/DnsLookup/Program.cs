@@ -16,7 +16,7 @@ internal static class Program
 			return 2;
 		}
 
-		QueryType type = args.Length > 1 ? (QueryType)Enum.Parse(typeof(QueryType), args[1], true) : QueryType.A;
+		QueryType type = args.Length > 1 && args[1] != "--tcp" ? (QueryType)Enum.Parse(typeof(QueryType), args[1], true) : QueryType.A;
 		string[] servers = Array.FindAll(args, a => Array.IndexOf(args, a) > 1 && a != "--tcp");
 		DnsResolver resolver = servers.Length > 0 ? new DnsResolver(servers) : new DnsResolver();
 

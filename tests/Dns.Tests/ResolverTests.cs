@@ -103,6 +103,32 @@ public class ResolverTests : IClassFixture<Dnsmasq>
 	}
 
 	[Fact]
+	public async Task RecordsOfAServerThatFailedAreNotKept()
+	{
+		UdpClient failing = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+		Task server = Task.Run(() =>
+		{
+			IPEndPoint from = null;
+			byte[] request = failing.Receive(ref from);
+			byte[] response = request.Concat(new byte[] { 0xC0, 12, 0, 1, 0, 1, 0, 0, 0, 60, 0, 4, 10, 9, 9, 9 }).ToArray();
+			response[2] |= 0x80; // a response, NameError, with one A record in its authority section
+			response[3] = 3;
+			response[9] = 1;
+			failing.Send(response, response.Length, from);
+		});
+
+		DnsResolver r = Resolver("127.0.0.1:" + ((IPEndPoint)failing.Client.LocalEndPoint).Port, dns.Server);
+
+		Assert.True(r.Resolve("www.example.test"), r.LastError);
+		await server;
+		failing.Close();
+		Assert.Equal(dns.Server, r.CurrentDNSServer);
+		Assert.Equal(0, r.ResponseHeader.NSCount);
+		Assert.Empty(r.Authorities);
+		Assert.Equal("10.2.2.2", ((ARecord)r.Answers.Cast<ResourceRecord>().Single()).IPAddress);
+	}
+
+	[Fact]
 	public void NameThatDoesNotExistIsNotResolved()
 	{
 		DnsResolver r = Resolver();

@@ -54,7 +54,7 @@ public class MXServerTests : IClassFixture<Dnsmasq>
 		servers.Add(new MXServer("b.example.test", 20, new[] { IPAddress.Parse("10.0.0.2"), IPAddress.Parse("fd00::2") }));
 		servers.Add(new MXServer("a.example.test", 10, new IPAddress[0]));
 
-		MXServerCollection read = MXServerCollection.FromString(servers.ToString());
+		MXServerCollection read = MXServerCollection.FromString(string.Format("{0}", servers));
 
 		Assert.Equal(2, read.Count);
 		Assert.Equal("b.example.test", read[0].DomainName);

@@ -161,7 +161,7 @@ namespace jallaTia.Net.Mail.MXValidate
 		/// Serializes this MXServerCollection into a string.
 		/// </summary>
 		/// <returns></returns>
-		public string ToString()
+		public override string ToString()
 		{
 			return Serializer.Serialize(this);
 		}
