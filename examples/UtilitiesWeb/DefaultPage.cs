@@ -10,7 +10,8 @@ using BRIRATOR.Utilities.Web.UI.WebControls;
 namespace UtilitiesWeb
 {
 	/// <summary>
-	/// Example page for the BRIRATOR.Utilities controls, served by xsp4.
+	/// Example page for the BRIRATOR.Utilities controls, served by Mono's ASP.NET FastCGI server
+	/// (fastcgi-mono-server4) behind nginx.
 	/// ?go=1 navigates to this page with page=2 added to the query string.
 	/// </summary>
 	public class DefaultPage : Page
@@ -35,10 +36,13 @@ namespace UtilitiesWeb
 			self.Text = url.ToString();
 			isNew.Text = CheckNew.IsNew(DateTime.Now.AddDays(-1)).ToString();
 
-			colors.Items.Add(new ListItem("red", "r"));
-			colors.Items[0].Attributes["style"] = "color: red";
-			shapes.Items.Add(new ListItem("circle", "c"));
-			shapes.Items[0].Attributes["title"] = "round";
+			if (!IsPostBack)
+			{
+				colors.Items.Add(new ListItem("red", "r"));
+				colors.Items[0].Attributes["style"] = "color: red";
+				shapes.Items.Add(new ListItem("circle", "c"));
+				shapes.Items[0].Attributes["title"] = "round";
+			}
 
 			url.QueryString.Clear();
 			url.PageName = "Scraped.html";

@@ -22,6 +22,7 @@ public class EvaluatorTests
 		Evaluator evaluator = new Evaluator(typeof(int), "price * count + 1", new EvaluatorParameter("price", 6), new EvaluatorParameter("count", 7));
 		Assert.Equal(43, evaluator.EvaluateInt());
 		Assert.Equal("ABC", Evaluator.EvaluateToString("unitname.ToUpper()", new EvaluatorParameter("unit name", "abc")));
+		Assert.Equal(8, Evaluator.EvaluateToInteger("netprice * 2", new EvaluatorParameter("x", 1) { Name = "net price", Value = 4 }));
 		Assert.True(Evaluator.EvaluateToBool("x > 3 && flag", new EvaluatorParameter("x", 5), new EvaluatorParameter("flag", true)));
 		Assert.Equal(5, Evaluator.EvaluateToInteger("2 + 3"));
 		Assert.Equal(DateTime.Today.Year, Evaluator.Evaluate("DateTime.Today.Year"));
@@ -44,7 +45,7 @@ public class EvaluatorTests
 		Assert.Equal(true, EvaluatorParameter.ParseValue("a", "True").Value);
 		Assert.Equal(new DateTime(2026, 12, 14), EvaluatorParameter.ParseValue("a", "2026-12-14").Value);
 		Assert.Equal(1000.0, EvaluatorParameter.ParseValue("a", "1e3").Value);
-		Assert.Equal(new DateTime(DateTime.Today.Year, 2, 5), EvaluatorParameter.ParseValue("a", "2.5").Value);
+		Assert.Equal(2.5, EvaluatorParameter.ParseValue("a", "2.5").Value);
 		Assert.Equal("text", EvaluatorParameter.ParseValue("a", "text").Value);
 		Assert.Null(EvaluatorParameter.ParseValue("a", null).Value);
 		Assert.Equal("unitprice", EvaluatorParameter.EnsureProperName("unit price!"));

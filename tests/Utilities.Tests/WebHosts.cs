@@ -6,7 +6,8 @@ using System.Net.Sockets;
 using System.Threading;
 
 // Serves the example site (examples/UtilitiesWeb) through Mono's ASP.NET FastCGI server behind
-// nginx, and a folder of files from two nginx mirrors that honour ranges; all on loopback.
+// nginx, and a folder of files from two nginx mirrors that honour ranges; all on loopback. nginx runs
+// as one process (no master and workers), so that stopping it leaves none behind.
 public sealed class WebHosts : IDisposable
 {
 	public readonly string Site, MirrorA, MirrorB, Files;
@@ -26,7 +27,7 @@ public sealed class WebHosts : IDisposable
 		MirrorA = "http://127.0.0.1:" + a + "/";
 		MirrorB = "http://127.0.0.1:" + b + "/";
 		File.WriteAllText(Path.Combine(dir, "nginx.conf"),
-			"daemon off; user root; pid " + dir + "/nginx.pid; error_log " + dir + "/logs/error.log;\nevents {}\nhttp { access_log off;\n" +
+			"daemon off; master_process off; user root; pid " + dir + "/nginx.pid; error_log " + dir + "/logs/error.log;\nevents {}\nhttp { access_log off;\n" +
 			" server { listen 127.0.0.1:" + a + "; root " + Files + "; }\n server { listen 127.0.0.1:" + b + "; root " + Files + "; }\n" +
 			" server { listen 127.0.0.1:" + web + "; root " + site + "; location ~ \\.as[pc]x$ { include /etc/nginx/fastcgi_params;" +
 			" fastcgi_param PATH_INFO \"\"; fastcgi_param SCRIPT_FILENAME $document_root$fastcgi_script_name; fastcgi_pass 127.0.0.1:" + cgi + "; } } }\n");

@@ -2,9 +2,11 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Web.UI.WebControls;
 using BRIRATOR.Utilities.Web;
 using BRIRATOR.Utilities.Web.UI.WebControls;
@@ -77,6 +79,7 @@ public class WebTests : IClassFixture<WebHosts>
 		HttpWebResponse response;
 		string allowed = Send(hosts.Site + "Default.aspx", null, "fine.txt", "text/plain", Encoding.ASCII.GetBytes("OK fine"), out response);
 		Assert.DoesNotContain("color:Red", allowed);
+		Assert.Single(Regex.Matches(allowed, "<option value=\"r\"").Cast<Match>()); // the list items are added on the first request only
 
 		string refused = Send(hosts.Site + "Default.aspx", null, "big.bin", "application/octet-stream", new byte[500], out response);
 		foreach (string message in new[] { "file too large", "extension refused", "content type refused", "contents refused" })
@@ -127,8 +130,27 @@ public class WebTests : IClassFixture<WebHosts>
 		new Random(1).NextBytes(file);
 		ManualResetEvent finished;
 		int[] progress;
-		MultiFileDownloader downloader = Start(file, out finished, out progress, hosts.MirrorA, "http://127.0.0.1:" + Ports.FreePort() + "/", hosts.MirrorB);
+		MultiFileDownloader downloader = null;
+		// A slow mirror: it answers its range request with 404 only once the other segments have ended.
+		TcpListener slow = new TcpListener(IPAddress.Loopback, 0);
+		slow.Start();
+		Task slowMirror = Task.Run(() =>
+		{
+			using (TcpClient client = slow.AcceptTcpClient())
+			{
+				StreamReader request = new StreamReader(client.GetStream());
+				while (!string.IsNullOrEmpty(request.ReadLine())) { }
+				for (int i = 0; i < 3000 && (downloader == null || downloader.Progress < 74); i++) Thread.Sleep(10);
+				Thread.Sleep(500);
+				byte[] notFound = Encoding.ASCII.GetBytes("HTTP/1.1 404 Not Found\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
+				client.GetStream().Write(notFound, 0, notFound.Length);
+			}
+		});
+		downloader = Start(file, out finished, out progress, hosts.MirrorA, "http://127.0.0.1:" + Ports.FreePort() + "/",
+			"http://127.0.0.1:" + ((IPEndPoint)slow.LocalEndpoint).Port + "/", hosts.MirrorB);
 
+		Assert.True(slowMirror.Wait(60000));
+		slow.Stop();
 		Assert.True(finished.WaitOne(60000));
 		Assert.Equal(DownloaderStatus.Ready, downloader.Status);
 		Assert.Equal(file.Length, downloader.FileSize);
@@ -149,8 +171,8 @@ public class WebTests : IClassFixture<WebHosts>
 		MultiFileDownloader downloader = Start(file, out finished, out progress, hosts.MirrorA, hosts.MirrorB);
 
 		for (int i = 0; i < 500 && progress[0] == 0; i++) Thread.Sleep(10);
-		downloader.Pause();
-		if (stop) downloader.Stop();
+		if (stop) downloader.Stop(); // while reads are pending
+		else downloader.Pause();
 		Thread.Sleep(500);
 		int at = progress[0];
 		Thread.Sleep(300);
@@ -185,7 +207,7 @@ public class UrlTests
 		url.QueryString["page"] = "2";
 		url.QueryString.Remove("flag");
 		url.PageName = "detail.aspx";
-		string written = url.ToString();
+		string written = string.Format("{0}", url);
 		Assert.StartsWith("http://example.test/app/detail.aspx?", written);
 		Assert.Equal(new[] { "page=2", "sort=name" }, new Uri(written).Query.TrimStart('?').Split('&').OrderBy(p => p));
 

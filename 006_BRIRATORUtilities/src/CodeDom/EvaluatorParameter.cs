@@ -23,10 +23,9 @@ namespace BRIRATOR.Utilities.CodeDom
 			{
 				return this.name;
 			}
-			// Unlike the constructor, this setter stores the name unstripped.
 			set
 			{
-				this.name = value;
+				this.name = EnsureProperName(value);
 			}
 		}
 
@@ -43,7 +42,7 @@ namespace BRIRATOR.Utilities.CodeDom
 		}
 
 		/// <summary>
-		/// Tries bool, then DateTime, then double, using the current culture. Text matching none
+		/// Tries bool, then double, then DateTime, using the current culture. Text matching none
 		/// stays a string; null stays null.
 		/// </summary>
 		public static EvaluatorParameter ParseValue(string name, string value)
@@ -58,14 +57,14 @@ namespace BRIRATOR.Utilities.CodeDom
 
 			try
 			{
-				valueAnonymous = DateTime.Parse(value);
+				valueAnonymous = Double.Parse(value);
 				return new EvaluatorParameter(name, valueAnonymous);
 			}
 			catch { };
 
 			try
 			{
-				valueAnonymous = Double.Parse(value);
+				valueAnonymous = DateTime.Parse(value);
 				return new EvaluatorParameter(name, valueAnonymous);
 			}
 			catch { };

@@ -8,7 +8,8 @@ namespace BRIRATOR.Utilities.Web
 	/// <summary>
 	/// MultiFileDownloader is a download class that downloads a file to memory.
 	/// It will use HTTP ranges to download a file simultaneously from multiple mirrors, one segment per mirror.
-	/// When a segment's source fails the segment becomes an orphan and is downloaded again from a source whose segment has finished.
+	/// When a segment's source fails the segment becomes an orphan and is downloaded again from a source whose segment has finished,
+	/// or, when no segment is left reading, from a source that is still good.
 	/// When your server returns a file size of 0 it will fire the Finished event without downloading.
 	/// When the download threads finish it will fire the Finished event
 	/// The Data property can be accessed to get the file bytes (merged buffers of all threads) this property is empty when MultiGet is Downloading (use <see cref="Status" />)
@@ -338,9 +339,16 @@ namespace BRIRATOR.Utilities.Web
 					Ignore( m_segments[state.Segment].Source );	//The source is dead - do not download from it later, we will use other available sources
 					
 					m_segments[state.Segment].Source = string.Empty;
-					m_orphans.Add( state.Segment );			//Tell the downloader that this segment could not be downloaded, and we will use another thread to download
-															//the remaining bytes of this segment (the segment is now an orphan - waiting for someone else to adopt him)
-															//Orphan := a child whose parents are dead, I'll wait for someone to adopt him. :) 
+					lock ( m_orphans )
+					{
+						m_orphans.Add( state.Segment );			//Tell the downloader that this segment could not be downloaded, and we will use another thread to download
+																//the remaining bytes of this segment (the segment is now an orphan - waiting for someone else to adopt him)
+																//Orphan := a child whose parents are dead, I'll wait for someone to adopt him. :) 
+
+						// With no other segment left reading, none ends to adopt the orphan: a source that is still good fetches its range now.
+						if ( !IsDownloading() && m_sources.Count > 0 )
+							AdoptOrphan( m_sources[0] );
+					}
 				}
 			}
 		}
@@ -350,7 +358,23 @@ namespace BRIRATOR.Utilities.Web
 			// The async state is the index of the segment the read was started on, not a
 			// ResponseState.
 			int seg = (int)iar.AsyncState;
-			int nReadlen = m_segments[seg].Stream.EndRead( iar );
+			int nReadlen = 0;
+
+			try
+			{
+				nReadlen = m_segments[seg].Stream.EndRead( iar );
+			}
+			catch ( Exception ) when ( m_status == DownloaderStatus.Stopped )
+			{
+			}
+
+			// Stop closes the streams under pending reads: such a read ends here quietly, and
+			// Resume asks again for the bytes not yet buffered.
+			if ( m_status == DownloaderStatus.Stopped )
+			{
+				m_segments[seg].Stream.Close();
+				return;
+			}
 
 			if ( nReadlen > 0 )
 			{
@@ -369,58 +393,70 @@ namespace BRIRATOR.Utilities.Web
 			}
 			else //if it is the end of the stream
 			{
-				m_segments[seg].Stream.Close();	//Close the finished NetworkStream
-				m_segments[seg].Stream = System.IO.Stream.Null;
-
-				bool bIsFinished = true;
-
-				if ( m_orphans.Count > 0 )
+				// Segments can end at once on two threads: one at a time marks its end and adopts an
+				// orphan or checks whether all have ended, so the buffers are merged once, by the last.
+				lock ( m_orphans )
 				{
-					// The orphan takes over the source of the segment that just ended, since that
-					// mirror just served a full range.
-					m_segments[(int)m_orphans[0]].Source = m_segments[seg].Source;
+					m_segments[seg].Stream.Close();	//Close the finished NetworkStream
+					m_segments[seg].Stream = System.IO.Stream.Null;
 
 					//OK so we found a stream that just ended, so we also found a mirror that is most likely to be active and a potential adopting parent for an orphan :)
-					//Create a new request for the orphan's range on this mirror
-					HttpWebRequest request = (HttpWebRequest)WebRequest.Create( m_segments[(int)m_orphans[0]].Source );
-					// The orphan's range is requested in full from Begin, so bytes it buffered
-					// before its source failed stay in its buffer alongside the new ones.
-					request.AddRange( (int)m_segments[(int)m_orphans[0]].Begin, (int)m_segments[(int)m_orphans[0]].End );
-					ResponseState state = new ResponseState();
-					state.Request = request;
-					state.Segment = (int)m_orphans[0];
-					m_orphans.RemoveAt( 0 );
-					request.BeginGetResponse( new AsyncCallback( GetResponseCallback ), state );
+					// The orphan takes over the source of the segment that just ended, since that
+					// mirror just served a full range.
+					bool bIsFinished = !AdoptOrphan( m_segments[seg].Source );
 
-					bIsFinished = false;
-				}
-
-				if ( bIsFinished ) //When all streams are completely finished (relax means no more work to do - no new requests - just continue on with finishing tasks)
-				{
-					// A segment whose request has not answered yet has no stream; only Stream.Null marks a finished one.
-					foreach ( Segment segment in m_segments )
+					if ( bIsFinished ) //When all streams are completely finished (relax means no more work to do - no new requests - just continue on with finishing tasks)
 					{
-						if ( segment.Stream != System.IO.Stream.Null )
+						// A segment whose request has not answered yet has no stream; only Stream.Null marks a finished one.
+						foreach ( Segment segment in m_segments )
 						{
-							bIsFinished = false;
-							break;
+							if ( segment.Stream != System.IO.Stream.Null )
+							{
+								bIsFinished = false;
+								break;
+							}
 						}
 					}
-				}
 
-				//We are done no other threads!
-				if ( bIsFinished )
-				{
-					// Segments are merged in index order, which matches byte order because ranges
-					// were assigned in ascending order.
-					MergeBuffers();
+					//We are done no other threads!
+					if ( bIsFinished )
+					{
+						// Segments are merged in index order, which matches byte order because ranges
+						// were assigned in ascending order.
+						MergeBuffers();
 
-					m_status = DownloaderStatus.Ready;
+						m_status = DownloaderStatus.Ready;
 					
-					if ( Finished != null )
-						Finished( this, EventArgs.Empty );
+						if ( Finished != null )
+							Finished( this, EventArgs.Empty );
+					}
 				}
 			}
+		}
+
+		/// <summary>
+		/// Requests the range of the first orphan, if there is one, from the given source.
+		/// </summary>
+		/// <returns>True if an orphan was adopted</returns>
+		private bool AdoptOrphan( string source )
+		{
+			if ( m_orphans.Count == 0 )
+				return false;
+
+			m_segments[(int)m_orphans[0]].Source = source;
+
+			//Create a new request for the orphan's range on this mirror
+			HttpWebRequest request = (HttpWebRequest)WebRequest.Create( m_segments[(int)m_orphans[0]].Source );
+			// The orphan's range is requested in full from Begin, so bytes it buffered
+			// before its source failed stay in its buffer alongside the new ones.
+			request.AddRange( (int)m_segments[(int)m_orphans[0]].Begin, (int)m_segments[(int)m_orphans[0]].End );
+			ResponseState state = new ResponseState();
+			state.Request = request;
+			state.Segment = (int)m_orphans[0];
+			m_orphans.RemoveAt( 0 );
+			request.BeginGetResponse( new AsyncCallback( GetResponseCallback ), state );
+
+			return true;
 		}
 
 		private void MergeBuffers()

@@ -76,13 +76,13 @@ namespace BRIRATOR.Utilities.Web
 		}
 
 		/// <summary>
-		/// This hides rather than overrides UriBuilder.ToString, so a call through a base reference
-		/// skips the query rebuild.
+		/// Overrides UriBuilder.ToString, so a call through a base reference rebuilds the query too;
+		/// the Uri is made from base.ToString, since UriBuilder.Uri calls back into ToString.
 		/// </summary>
-		public string ToString()
+		public override string ToString()
 		{
 			GetQueryString();
-			return base.Uri.AbsoluteUri;
+			return new Uri(base.ToString()).AbsoluteUri;
 		}
 
 		public void Navigate()
