@@ -134,16 +134,16 @@ public class WebTests : IClassFixture<WebHosts>
 		// A slow mirror: it answers its range request with 404 only once the other segments have ended.
 		TcpListener slow = new TcpListener(IPAddress.Loopback, 0);
 		slow.Start();
-		Task slowMirror = Task.Run(() =>
+		Task slowMirror = Task.Run(async () =>
 		{
-			using (TcpClient client = slow.AcceptTcpClient())
+			using (TcpClient client = await slow.AcceptTcpClientAsync())
 			{
 				StreamReader request = new StreamReader(client.GetStream());
-				while (!string.IsNullOrEmpty(request.ReadLine())) { }
-				for (int i = 0; i < 3000 && (downloader == null || downloader.Progress < 74); i++) Thread.Sleep(10);
-				Thread.Sleep(500);
+				while (!string.IsNullOrEmpty(await request.ReadLineAsync())) { }
+				for (int i = 0; i < 3000 && (downloader == null || downloader.Progress < 74); i++) await Task.Delay(10);
+				await Task.Delay(500);
 				byte[] notFound = Encoding.ASCII.GetBytes("HTTP/1.1 404 Not Found\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
-				client.GetStream().Write(notFound, 0, notFound.Length);
+				await client.GetStream().WriteAsync(notFound, 0, notFound.Length);
 			}
 		});
 		downloader = Start(file, out finished, out progress, hosts.MirrorA, "http://127.0.0.1:" + Ports.FreePort() + "/",
