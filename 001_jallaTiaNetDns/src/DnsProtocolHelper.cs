@@ -347,6 +347,10 @@ namespace jallaTia.Net.Dns
 			{
 				this.identification = DnsMsgHeader.NextId();
 			}
+			else
+			{
+				this.identification = newId;
+			}
 
 			this.quesCount = 0;
 			this.ansCount = 0;

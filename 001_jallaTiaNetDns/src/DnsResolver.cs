@@ -656,10 +656,11 @@ namespace jallaTia.Net.Dns
 		private byte[] GetUDPResponse(byte[]request, string ipAddress)
 		{
 			byte[] response = null;
+			DatagramClient			client = null;
 			
 			try
 			{
-				DatagramClient			client = new DatagramClient();
+				client = new DatagramClient();
 				HostEndpoint          endPoint = SystemDns.ParseHostAndPort(ipAddress, this.udpport);
 				IPAddress             ipaddress = SystemDns.TryParseAddress(endPoint.Host);
 
@@ -695,6 +696,13 @@ namespace jallaTia.Net.Dns
 
 				throw e;
 			}
+			finally
+			{
+				if(client != null)
+				{
+					client.Close();
+				}
+			}
 
 			return response;
 		}
@@ -704,9 +712,11 @@ namespace jallaTia.Net.Dns
 
 		private byte[] GetTCPResponse(byte[] request, string ipAddress)
 		{
+			SocketClient        client = null;
+
 			try
 			{
-				SocketClient        client = new SocketClient();
+				client = new SocketClient();
 				HostEndpoint       endPoint = SystemDns.ParseHostAndPort(ipAddress, this.tcpport);
 
 				IPAddress          ipaddress = SystemDns.TryParseAddress(endPoint.Host);
@@ -736,9 +746,14 @@ namespace jallaTia.Net.Dns
 				
 				int						 length = 0;
 
-				while(stream.DataAvailable)
+				// the response follows its two byte length
+				while(ms.Length < 2 || ms.Length < 2 + ((ms.GetBuffer()[0] << 8) | ms.GetBuffer()[1]))
 				{
 					length = stream.Read(readBuf, 0, 512);
+					if(length == 0)
+					{
+						break;
+					}
 					ms.Write(readBuf, 0, length);
 				}
 
@@ -766,6 +781,13 @@ namespace jallaTia.Net.Dns
 				this.RaiseError(e);
 				
 				throw e;
+			}
+			finally
+			{
+				if(client != null)
+				{
+					client.Close();
+				}
 			}
 
 			return null;	
@@ -1161,8 +1183,10 @@ namespace jallaTia.Net.Dns
 				}
 				else
 				{
-					StreamReader reader = new StreamReader(LogFilename);
-					return reader.ReadToEnd();
+					using(StreamReader reader = new StreamReader(new FileStream(LogFilename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+					{
+						return reader.ReadToEnd();
+					}
 				}
 			}
 			else

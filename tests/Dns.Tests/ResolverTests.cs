@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using System.Threading.Tasks;
 using jallaTia.Net.Dns;
 using jallaTia.Net.Dns.Records;
@@ -53,6 +54,23 @@ public class ResolverTests : IClassFixture<Dnsmasq>
 		Assert.True(r.Resolve("alias.example.test", QueryType.CNAME), r.LastError);
 		Assert.Equal("www.example.test", ((CNAMERecord)r.Answers[0]).CanonicalName);
 		Assert.True(r.Answers[0].TTL > 0 && !r.Answers[0].Expired);
+
+		Assert.True(r.Resolve("isdn.example.test", QueryType.ISDN), r.LastError);
+		ISDNRecord isdn = (ISDNRecord)r.Answers[0];
+		Assert.Equal(new[] { "15550100", null }, new[] { isdn.ISDNAddress, isdn.SubAddress });
+	}
+
+	[Fact]
+	public void EachLookupClosesItsSocket()
+	{
+		DnsResolver r = Resolver();
+		Assert.True(r.Resolve("www.example.test"), r.LastError);
+		int before = Directory.GetFiles("/proc/self/fd").Length;
+
+		for (int i = 0; i < 10; i++)
+			Assert.True(r.Resolve("www.example.test"), r.LastError);
+
+		Assert.InRange(Directory.GetFiles("/proc/self/fd").Length - before, -10, 3);
 	}
 
 	[Theory]
@@ -179,7 +197,9 @@ public class ResolverTests : IClassFixture<Dnsmasq>
 				response[0] = (byte)(received >> 8);
 				response[1] = (byte)received;
 				Array.Copy(request, 0, response, 2, received);
-				s.Write(response, 0, response.Length);
+				s.Write(response, 0, 8); // in two pieces, as a slow link hands it on
+				Thread.Sleep(300);
+				s.Write(response, 8, response.Length - 8);
 			}
 		});
 
@@ -253,6 +273,10 @@ public class CodecTests
 		read.ServerResponse = ResponseCode.NoError;
 		Assert.Equal(OpCode.Status, read.OpCode);
 		Assert.True(read.AuthoritativeAnswer);
+
+		read.Reset(4321);
+		Assert.Equal(4321, read.ID);
+		Assert.Equal(OpCode.Query, read.OpCode);
 	}
 
 	[Fact]

@@ -22,7 +22,7 @@ public sealed class Dnsmasq : IDisposable
 			" --mx-host=example.test,mail1.example.test,10 --mx-host=example.test,mail2.example.test,20" +
 			" --mx-host=example.test,nohost.example.test,30" +
 			" --txt-record=example.test,\"v=spf1 -all\" --srv-host=_sip._tcp.example.test,sip.example.test,5060,1,5" +
-			" --cname=alias.example.test,www.example.test --dns-rr=odd.example.test,99,0A0B0C")
+			" --cname=alias.example.test,www.example.test --dns-rr=odd.example.test,99,0A0B0C --dns-rr=isdn.example.test,20,083135353530313030")
 			{ UseShellExecute = false, RedirectStandardError = true });
 		for (int i = 0; i < 50 && !Ports.Listening(Port); i++)
 			Thread.Sleep(100);

@@ -28,9 +28,11 @@ namespace jallaTia.Net.Dns.Records
 
 		protected internal override void ParseResourceData(byte[] resource, ref int position, int length) {
 			base.ParseResourceData(resource, ref position, length, false);
+			int end = position + length;
 			try {
 				isdnAddress = Codec.ExtractString(resource, ref position);
-				subaddress = Codec.ExtractString(resource, ref position);
+				if (position < end)
+					subaddress = Codec.ExtractString(resource, ref position);
 			}
 			catch (Exception ex) {
 				throw new Exception(Locale.GetText("Error parsing ISDN Record"), ex);

@@ -118,7 +118,7 @@ namespace jallaTia.Net.Dns.Records
 				if (increment) position += length;
 			}
 			catch (Exception ex) {
-				Console.WriteLine(ex);
+				throw new Exception(Locale.GetText("Error parsing resource record"), ex);
 			}
 		}
 
