@@ -270,6 +270,9 @@ internal class BufferedScanner : ImapReader
 	/// <returns>true if string has folding whitespace; otherwise, false</returns>
 	internal bool IsFoldingWhiteSpaceAhead()
 	{
+		while (position + 3 > buffer.Length && ReadNextBuffer() > 0)
+		{
+		}
 		if (position + 3 <= buffer.Length)
 		{
 			if (buffer.IndexOf(StringDecoder.ᐁ("WPz"), position, 3) >= 0)

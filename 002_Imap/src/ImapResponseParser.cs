@@ -842,6 +842,9 @@ internal class ImapResponseParser {
                         if (this.Expect('\\', false, true)) {
                             arrayList.Add(this.ReadAtom('\\'));
                         }
+                        else if (this.ExpectAny(CharacterSets.ResponseSpecials, false, false)) {
+                            arrayList.Add(this.ReadAtom());
+                        }
                         if (this.Expect(')', false, true)) {
                             break;
                         }
