@@ -25,6 +25,8 @@ namespace BRIRATOR.IntraSeek.Installer
     /// </summary>
     [DllImport("advapi32.dll", SetLastError=true)]
     public static extern bool LogonUser(string lpszUsername, string lpszDomain, string lpszPassword, int dwLogonType, int dwLogonProvider, ref IntPtr phToken);
+    [DllImport("kernel32.dll", SetLastError=true)]
+    private static extern bool CloseHandle(IntPtr hObject);
     [DllImport("kernel32.dll", CharSet=CharSet.Auto)]
     private static extern unsafe int FormatMessage(int dwFlags, ref IntPtr lpSource, int dwMessageId, int dwLanguageId, ref String lpBuffer, int nSize, IntPtr* Arguments);
 
@@ -64,9 +66,14 @@ namespace BRIRATOR.IntraSeek.Installer
               // the process identity.
               WindowsImpersonationContext impersonatation = currentOSUser.Impersonate();
 
-              DoInstallation(savedState);
-
-              impersonatation.Undo();
+              try
+              {
+                DoInstallation(savedState);
+              }
+              finally
+              {
+                impersonatation.Undo();
+              }
             }
             catch (Exception ex)
             {
@@ -387,6 +394,7 @@ namespace BRIRATOR.IntraSeek.Installer
               integrator.StartInfo.CreateNoWindow = true;
               integrator.Start();
               integrator.WaitForExit();
+              integrator.Close();
             }
             catch (Exception ex)
             {
@@ -578,7 +586,9 @@ namespace BRIRATOR.IntraSeek.Installer
                 LOGON32_PROVIDER_DEFAULT,
                 ref tokenHandle))
       {
-        return new WindowsIdentity(tokenHandle);
+        WindowsIdentity identity = new WindowsIdentity(tokenHandle);
+        CloseHandle(tokenHandle);
+        return identity;
       }
       else
       {

@@ -129,7 +129,7 @@ namespace BRIRATOR.IntraSeek.Installer
     {
       TB_Log.Text += text;
       TB_Log.Text += "\r\n";
-      TB_Log.SelectionStart = TB_Log.Text.Length - 1;
+      TB_Log.SelectionStart = TB_Log.Text.Length;
     }
 
     public void ShowMe()
