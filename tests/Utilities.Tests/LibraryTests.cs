@@ -129,7 +129,7 @@ public class ConfigurationTests
 {
 	private const string Section = "<appSettingsTest settingsClassType=\"AppSettings, Utilities.Tests\" name=\"demo\" COUNT=\"3\" enabled=\"Yes\"" +
 		" ratio=\"0.5\" since=\"2026-12-14\" mode=\"fast\"><primary host=\"a.example.test\" port=\"25\" /><!-- note -->" +
-		"<servers><add host=\"b.example.test\" port=\"1\" /><add host=\"c.example.test\" port=\"2\" /></servers></appSettingsTest>";
+		"<servers><add host=\"b.example.test\" port=\"1\" /><!-- a comment between items --><add host=\"c.example.test\" port=\"2\" /></servers></appSettingsTest>";
 
 	[Fact]
 	public void SectionIsReadIntoTheSettingsClass()
@@ -206,6 +206,12 @@ public class ConfigurationTests
 		Assert.Equal(7, parent.Count);
 		Assert.Same(parent.Primary, child.Primary);
 		Assert.Throws<ArgumentException>(() => Create(new Endpoint(), "count=\"8\""));
+
+		EndpointList servers = new EndpointList();
+		((IList)servers).Add(new Endpoint { Host = "a" });
+		EndpointList childServers = (EndpointList)new GenericConfigurationSectionHandler().Create(servers, null,
+			Node("<s settingsClassType=\"EndpointList, Utilities.Tests\"><add host=\"b\" /></s>"));
+		Assert.Equal("b", childServers[childServers.Count - 1].Host);
 	}
 }
 

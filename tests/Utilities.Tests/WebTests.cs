@@ -92,8 +92,10 @@ public class WebTests : IClassFixture<WebHosts>
 		HttpWebResponse response;
 		Assert.Contains("<span id=\"isNew\">True</span>", Send(hosts.Site + "Default.aspx", null, null, null, null, out response));
 		Cookie lastVisit = response.Cookies["LastVisit"] ?? new Cookie("LastVisit", Regex.Match(response.Headers["Set-Cookie"], "LastVisit=([^;]*)").Groups[1].Value);
+		Assert.Matches("(?i)LastVisit=[^,]*; *expires=", response.Headers["Set-Cookie"]); // kept after the browser closes
 
 		Assert.Contains("<span id=\"isNew\">False</span>", Send(hosts.Site + "Default.aspx", "LastVisit=" + lastVisit.Value, null, null, null, out response));
+		Assert.Contains("<span id=\"isNew\">True</span>", Send(hosts.Site + "Default.aspx", "LastVisit=not a date", null, null, null, out response));
 	}
 
 	[Fact]
@@ -124,7 +126,7 @@ public class WebTests : IClassFixture<WebHosts>
 	}
 
 	[Fact]
-	public void DownloadsOneFileFromMirrorsAndRefetchesADeadMirrorsSegment()
+	public void DownloadsOneFileFromMirrorsAndRefetchesTheSegmentsOfFailedMirrors()
 	{
 		byte[] file = new byte[1000001];
 		new Random(1).NextBytes(file);
@@ -146,11 +148,31 @@ public class WebTests : IClassFixture<WebHosts>
 				await client.GetStream().WriteAsync(notFound, 0, notFound.Length);
 			}
 		});
+		// A mirror whose connection drops halfway through the range it was asked for.
+		TcpListener dropping = new TcpListener(IPAddress.Loopback, 0);
+		dropping.Start();
+		Task droppingMirror = Task.Run(async () =>
+		{
+			using (TcpClient client = await dropping.AcceptTcpClientAsync())
+			{
+				StreamReader request = new StreamReader(client.GetStream());
+				string line, range = null;
+				while (!string.IsNullOrEmpty(line = await request.ReadLineAsync()))
+					if (line.StartsWith("Range:")) range = line;
+				int[] bounds = Regex.Match(range, "(\\d+)-(\\d+)").Groups.Cast<Group>().Skip(1).Select(g => int.Parse(g.Value)).ToArray();
+				int length = bounds[1] - bounds[0] + 1;
+				byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 206 Partial Content\r\nContent-Range: bytes " + bounds[0] + "-" + bounds[1] + "/" + file.Length +
+					"\r\nContent-Length: " + length + "\r\n\r\n");
+				await client.GetStream().WriteAsync(head, 0, head.Length);
+				await client.GetStream().WriteAsync(file, bounds[0], length / 2);
+			}
+		});
 		downloader = Start(file, out finished, out progress, hosts.MirrorA, "http://127.0.0.1:" + Ports.FreePort() + "/",
-			"http://127.0.0.1:" + ((IPEndPoint)slow.LocalEndpoint).Port + "/", hosts.MirrorB);
+			"http://127.0.0.1:" + ((IPEndPoint)slow.LocalEndpoint).Port + "/", hosts.MirrorB, "http://127.0.0.1:" + ((IPEndPoint)dropping.LocalEndpoint).Port + "/");
 
-		Assert.True(slowMirror.Wait(60000));
+		Assert.True(slowMirror.Wait(60000) && droppingMirror.Wait(60000));
 		slow.Stop();
+		dropping.Stop();
 		Assert.True(finished.WaitOne(60000));
 		Assert.Equal(DownloaderStatus.Ready, downloader.Status);
 		Assert.Equal(file.Length, downloader.FileSize);
@@ -168,10 +190,10 @@ public class WebTests : IClassFixture<WebHosts>
 		new Random(2).NextBytes(file);
 		ManualResetEvent finished;
 		int[] progress;
-		MultiFileDownloader downloader = Start(file, out finished, out progress, hosts.MirrorA, hosts.MirrorB);
+		MultiFileDownloader downloader = Start(file, out finished, out progress, hosts.MirrorA, hosts.SlowMirror);
 
-		for (int i = 0; i < 500 && progress[0] == 0; i++) Thread.Sleep(10);
-		if (stop) downloader.Stop(); // while reads are pending
+		for (int i = 0; i < 500 && downloader.Progress < 75; i++) Thread.Sleep(10);
+		if (stop) downloader.Stop(); // while the slow mirror's reads are pending and the other segment has finished
 		else downloader.Pause();
 		Thread.Sleep(500);
 		int at = progress[0];
@@ -183,6 +205,17 @@ public class WebTests : IClassFixture<WebHosts>
 		downloader.Resume();
 		Assert.True(finished.WaitOne(60000));
 		Assert.Equal(file, downloader.Data);
+	}
+
+	[Fact]
+	public void ASmallFileFromManyMirrorsComesWhole()
+	{
+		ManualResetEvent finished;
+		int[] progress;
+		MultiFileDownloader downloader = Start(new byte[] { 1, 2, 3, 4, 5, 6 }, out finished, out progress, hosts.MirrorA, hosts.MirrorB, hosts.MirrorA);
+
+		Assert.True(finished.WaitOne(60000));
+		Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6 }, downloader.Data);
 	}
 
 	[Fact]

@@ -152,9 +152,9 @@ namespace BRIRATOR.Utilities.Configuration
 
 			foreach (XmlNode childNode in node.ChildNodes) 
 			{
-				// For list settings every child node, whatever its name, becomes a new element of
+				// For list settings every child element, whatever its name, becomes a new element of
 				// the indexer's type, so that type needs a public parameterless constructor.
-				if (obj is IList)
+				if (obj is IList && childNode.NodeType == XmlNodeType.Element)
 				{
 					PropertyInfo indexerProp = type.GetProperty("Item");
 					object temp = Activator.CreateInstance(indexerProp.PropertyType);
@@ -337,7 +337,7 @@ namespace BRIRATOR.Utilities.Configuration
 			{
 				// Properties are copied after fields, so a setter with side effects can overwrite
 				// field values copied just before.
-				if (property.CanRead && property.CanWrite) 
+				if (property.CanRead && property.CanWrite && property.GetIndexParameters().Length == 0) 
 				{
 					object targetVal = property.GetValue(obj, null);
 					property.SetValue(temp, targetVal, null);

@@ -25,9 +25,12 @@ namespace BRIRATOR.Utilities.Web
 			{
 				//Try get it from cookie
 				HttpCookie cookie = request.Cookies["LastVisit"];
-				if(cookie != null) //If no cookie, then just choose a week ago.
+				if(cookie != null) //If no cookie, or one that is no date, then just choose a week ago.
 				{
-					lastvisit = DateTime.Parse(cookie.Value);
+					if(!DateTime.TryParse(cookie.Value, out lastvisit))
+					{
+						lastvisit = DateTime.Now.AddDays(-7);
+					}
 				} 
 				else 
 				{
@@ -36,8 +39,10 @@ namespace BRIRATOR.Utilities.Web
 				//And store it in the session
 				session["LastVisit"]=lastvisit;
 		
-				//Then store the current time in the cookie for the next visit
-				response.Cookies.Add(new HttpCookie("LastVisit", DateTime.Now.ToString()));
+				//Then store the current time in the cookie for the next visit, kept for a year
+				HttpCookie visit = new HttpCookie("LastVisit", DateTime.Now.ToString());
+				visit.Expires = DateTime.Now.AddYears(1);
+				response.Cookies.Add(visit);
 			} 
 			else 
 			{

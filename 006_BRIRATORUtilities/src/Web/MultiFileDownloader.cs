@@ -364,12 +364,13 @@ namespace BRIRATOR.Utilities.Web
 			{
 				nReadlen = m_segments[seg].Stream.EndRead( iar );
 			}
-			catch ( Exception ) when ( m_status == DownloaderStatus.Stopped )
+			catch ( Exception )
 			{
 			}
 
 			// Stop closes the streams under pending reads: such a read ends here quietly, and
-			// Resume asks again for the bytes not yet buffered.
+			// Resume asks again for the bytes not yet buffered. A read that fails otherwise ends
+			// like the stream, short of its range.
 			if ( m_status == DownloaderStatus.Stopped )
 			{
 				m_segments[seg].Stream.Close();
@@ -398,6 +399,20 @@ namespace BRIRATOR.Utilities.Web
 				lock ( m_orphans )
 				{
 					m_segments[seg].Stream.Close();	//Close the finished NetworkStream
+
+					// A source whose stream ends short of the range failed mid-read: like a failed request,
+					// the segment becomes an orphan and the rest of its range comes from another source.
+					if ( m_segments[seg].Begin + m_segments[seg].Buffer.Count <= m_segments[seg].End )
+					{
+						Ignore( m_segments[seg].Source );
+						m_segments[seg].Source = string.Empty;
+						m_segments[seg].Stream = null;
+						m_orphans.Add( seg );
+						if ( !IsDownloading() && m_sources.Count > 0 )
+							AdoptOrphan( m_sources[0] );
+						return;
+					}
+
 					m_segments[seg].Stream = System.IO.Stream.Null;
 
 					//OK so we found a stream that just ended, so we also found a mirror that is most likely to be active and a potential adopting parent for an orphan :)
@@ -447,9 +462,8 @@ namespace BRIRATOR.Utilities.Web
 
 			//Create a new request for the orphan's range on this mirror
 			HttpWebRequest request = (HttpWebRequest)WebRequest.Create( m_segments[(int)m_orphans[0]].Source );
-			// The orphan's range is requested in full from Begin, so bytes it buffered
-			// before its source failed stay in its buffer alongside the new ones.
-			request.AddRange( (int)m_segments[(int)m_orphans[0]].Begin, (int)m_segments[(int)m_orphans[0]].End );
+			// The orphan's range is requested from the bytes it buffered before its source failed on.
+			request.AddRange( (int)m_segments[(int)m_orphans[0]].Begin + m_segments[(int)m_orphans[0]].Buffer.Count, (int)m_segments[(int)m_orphans[0]].End );
 			ResponseState state = new ResponseState();
 			state.Request = request;
 			state.Segment = (int)m_orphans[0];
@@ -546,7 +560,8 @@ namespace BRIRATOR.Utilities.Web
 
 					//Fill the segment collection with segments of nDivided size
 					long nLastEnd = 0;
-					for ( int i = 0; i < m_sources.Count; i++ )
+					// A small file with many sources needs fewer segments: none begins past its end.
+					for ( int i = 0; i < m_sources.Count && nLastEnd < m_fileSize; i++ )
 					{
 						Segment segment = new Segment();
 						
@@ -556,7 +571,7 @@ namespace BRIRATOR.Utilities.Web
 						// bytes and 3 sources the ranges are 0-333, 334-667 and 668-999 after the
 						// clamp.
 						segment.End = segment.Begin + nDivided;
-						if ( segment.End > m_fileSize )
+						if ( segment.End >= m_fileSize )
 							segment.End = m_fileSize - 1;
 
 						nLastEnd = segment.End + 1;
@@ -625,8 +640,8 @@ namespace BRIRATOR.Utilities.Web
 					
 					for ( int i = 0; i < m_segments.Count; i++ )
 					{
-						//Don't re-add buffer orphans...
-						if ( m_orphans.Contains( i ) )
+						//Don't re-add buffer orphans, nor segments that have finished their range...
+						if ( m_orphans.Contains( i ) || m_segments[i].Stream == System.IO.Stream.Null )
 							continue;
 
 						//If the session was stopped we need to create a range request because Stop closed the response streams...

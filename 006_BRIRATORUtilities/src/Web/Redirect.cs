@@ -22,8 +22,8 @@ namespace BRIRATOR.Utilities.Web
 				string location = response.GetResponseHeader( "Location" );
 				response.Close();
 
-				if ( location != null )
-					return new Uri( location );
+				if ( !String.IsNullOrEmpty( location ) )
+					return new Uri( uri, location );
 				else
 					return null;
 			}

@@ -16,19 +16,19 @@ namespace BRIRATOR.Utilities.Windows.Win32Api
 		public delegate bool EnumDesktopWindowsProc( IntPtr desktopHandle, IntPtr lParam );
 
 		/// <summary>
-		/// The access masks are declared as long, 64 bits wide on the managed side.
+		/// The access masks are declared as uint, the 32 bit ACCESS_MASK of the native functions.
 		/// </summary>
 		[DllImport( "user32.dll" )]
-		public static extern IntPtr CreateDesktop( string lpszDesktop, IntPtr lpszDevice, IntPtr pDevmode, int dwFlags, long dwDesiredAccess, IntPtr lpsa );
+		public static extern IntPtr CreateDesktop( string lpszDesktop, IntPtr lpszDevice, IntPtr pDevmode, int dwFlags, uint dwDesiredAccess, IntPtr lpsa );
 
 		[DllImport( "user32.dll" )]
 		public static extern bool CloseDesktop( IntPtr hDesktop );
 
 		[DllImport( "user32.dll" )]
-		public static extern IntPtr OpenDesktop( string lpszDesktop, int dwFlags, bool fInherit, long dwDesiredAccess );
+		public static extern IntPtr OpenDesktop( string lpszDesktop, int dwFlags, bool fInherit, uint dwDesiredAccess );
 
 		[DllImport( "user32.dll" )]
-		public static extern IntPtr OpenInputDesktop( int dwFlags, bool fInherit, long dwDesiredAccess );
+		public static extern IntPtr OpenInputDesktop( int dwFlags, bool fInherit, uint dwDesiredAccess );
 
 		[DllImport( "user32.dll" )]
 		public static extern bool SwitchDesktop( IntPtr hDesktop );

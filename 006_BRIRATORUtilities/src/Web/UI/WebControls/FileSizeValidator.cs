@@ -9,7 +9,7 @@ namespace BRIRATOR.Utilities.Web.UI.WebControls
 		{
 			get 
 			{
-				return (long) ViewState["MaxFileSize"];
+				return ViewState["MaxFileSize"] == null ? long.MaxValue : (long) ViewState["MaxFileSize"];
 			}
 
 			set 
