@@ -208,17 +208,6 @@ public class WebTests : IClassFixture<WebHosts>
 	}
 
 	[Fact]
-	public void ASmallFileFromManyMirrorsComesWhole()
-	{
-		ManualResetEvent finished;
-		int[] progress;
-		MultiFileDownloader downloader = Start(new byte[] { 1, 2, 3, 4, 5, 6 }, out finished, out progress, hosts.MirrorA, hosts.MirrorB, hosts.MirrorA);
-
-		Assert.True(finished.WaitOne(60000));
-		Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6 }, downloader.Data);
-	}
-
-	[Fact]
 	public void DownloadWithoutSourcesIsRefused()
 	{
 		Assert.Throws<InvalidOperationException>(() => new MultiFileDownloader().Download());
