@@ -6,7 +6,6 @@ using System.Runtime.Remoting.Messaging;
 using System.Collections;
 using jallaTia.Net.Dns.Records;
 using jallaTia.Net.Dns.Utils;
-using jallaTia.Net.Dns.Sockets;
 
 namespace jallaTia.Net.Dns
 {
@@ -355,10 +354,10 @@ namespace jallaTia.Net.Dns
 		/// </summary>
 		public bool EnableLogging
 		{
-			get{return this.EnableLoggin;} 
-			set{this.EnableLoggin = value;}
+			get{return this.enableLogging;} 
+			set{this.enableLogging = value;}
 		}
-		private bool EnableLoggin = true;
+		private bool enableLogging = true;
 
 		/// <summary>
 		/// Gets or sets the appendlog
@@ -566,9 +565,7 @@ namespace jallaTia.Net.Dns
 		public IAsyncResult BeginResolve(AsyncCallback callback, object state)
 		{
 			ResolveDelegate resolver = new ResolveDelegate(this.Resolve);
-			IAsyncResult ar = resolver.BeginInvoke(callback, state);
-			
-			return ar;
+			return resolver.BeginInvoke(callback, state);
 		}
 		#endregion
 		
@@ -589,7 +586,7 @@ namespace jallaTia.Net.Dns
 				ar.AsyncWaitHandle.WaitOne();
 			}
 
-			AsyncResult result = (System.Runtime.Remoting.Messaging.AsyncResult) ar;
+			AsyncResult result = (AsyncResult) ar;
 			ResolveDelegate resolver = (ResolveDelegate)result.AsyncDelegate;
 							
 			return resolver.EndInvoke(ar);
@@ -656,11 +653,11 @@ namespace jallaTia.Net.Dns
 		private byte[] GetUDPResponse(byte[]request, string ipAddress)
 		{
 			byte[] response = null;
-			DatagramClient			client = null;
+			UdpClient			client = null;
 			
 			try
 			{
-				client = new DatagramClient();
+				client = new UdpClient();
 				HostEndpoint          endPoint = SystemDns.ParseHostAndPort(ipAddress, this.udpport);
 				IPAddress             ipaddress = SystemDns.TryParseAddress(endPoint.Host);
 
@@ -712,11 +709,11 @@ namespace jallaTia.Net.Dns
 
 		private byte[] GetTCPResponse(byte[] request, string ipAddress)
 		{
-			SocketClient        client = null;
+			TcpClient        client = null;
 
 			try
 			{
-				client = new SocketClient();
+				client = new TcpClient();
 				HostEndpoint       endPoint = SystemDns.ParseHostAndPort(ipAddress, this.tcpport);
 
 				IPAddress          ipaddress = SystemDns.TryParseAddress(endPoint.Host);
@@ -749,7 +746,7 @@ namespace jallaTia.Net.Dns
 				// the response follows its two byte length
 				while(ms.Length < 2 || ms.Length < 2 + ((ms.GetBuffer()[0] << 8) | ms.GetBuffer()[1]))
 				{
-					length = stream.Read(readBuf, 0, 512);
+					length = stream.Read(readBuf, 0, readBuf.Length);
 					if(length == 0)
 					{
 						break;
@@ -770,7 +767,7 @@ namespace jallaTia.Net.Dns
 					return dnsQuery;
 				}
 			}
-			catch(System.Net.Sockets.SocketException e)
+			catch(SocketException e)
 			{
 				this.RaiseError(e);
 
@@ -1110,7 +1107,7 @@ namespace jallaTia.Net.Dns
 		/// <param name="value">value</param>
 		public void WriteToLog(string value)
 		{
-			if(EnableLoggin)
+			if(enableLogging)
 			{
 				if(this.Logger == null)
 				{
@@ -1126,7 +1123,7 @@ namespace jallaTia.Net.Dns
 		/// </summary>
 		public void WriteToLog(string format, params object[] args)
 		{
-			if(EnableLoggin)
+			if(enableLogging)
 			{
 				if(this.Logger == null)
 				{
@@ -1142,7 +1139,7 @@ namespace jallaTia.Net.Dns
 		/// </summary>
 		public void WriteLineToLog(string value)
 		{
-			if(EnableLoggin)
+			if(enableLogging)
 			{
 				if(this.Logger == null)
 				{
@@ -1158,7 +1155,7 @@ namespace jallaTia.Net.Dns
 		/// </summary>
 		public void WriteLineToLog(string format, params object[] args)
 		{
-			if(EnableLoggin)
+			if(enableLogging)
 			{
 				if(this.Logger == null)
 				{
