@@ -242,7 +242,7 @@ internal class ImapResponseParser {
     }
     
     private string ReadLine() {
-        StringBuilder stringBuilder = new StringBuilder(0x00000040);
+        StringBuilder stringBuilder = new StringBuilder(64);
         while (!reader.Eof()) {
             char c = reader.GetNext();
             if (c == '\r') {
@@ -261,7 +261,7 @@ internal class ImapResponseParser {
     }
 
     private string ReadDigits() {
-        StringBuilder stringBuilder = new StringBuilder(0x00000010);
+        StringBuilder stringBuilder = new StringBuilder(16);
         while (!reader.Eof()) {
             char c = reader.GetNext();
             if (char.IsDigit(c)) {
@@ -275,7 +275,7 @@ internal class ImapResponseParser {
     }
 
     private string ReadDigits(char c) {
-        StringBuilder stringBuilder = new StringBuilder(0x00000010);
+        StringBuilder stringBuilder = new StringBuilder(16);
 
         if (char.IsDigit(c)) {
             stringBuilder.Append(c);
@@ -297,7 +297,7 @@ internal class ImapResponseParser {
     }
 
     private string ReadAtom(char c) {
-        StringBuilder stringBuilder = new StringBuilder(0x00000010);
+        StringBuilder stringBuilder = new StringBuilder(16);
         stringBuilder.Append(c);
         while (!reader.Eof()) {
             char c1 = reader.GetNext();
@@ -312,7 +312,7 @@ internal class ImapResponseParser {
     }
 
     private string ReadTag(char c) {
-        StringBuilder stringBuilder = new StringBuilder(0x00000010);
+        StringBuilder stringBuilder = new StringBuilder(16);
         stringBuilder.Append(c);
         while (!reader.Eof()) {
             char c1 = reader.GetNext();
@@ -353,7 +353,7 @@ internal class ImapResponseParser {
     }
 
     private string ReadUntil(char terminator, bool include) {
-        StringBuilder stringBuilder = new StringBuilder(0x00000020);
+        StringBuilder stringBuilder = new StringBuilder(32);
         while (!reader.Eof()) {
             char c = reader.GetNext();
             if (c == terminator) {
@@ -368,7 +368,7 @@ internal class ImapResponseParser {
     }
 
     private string ReadChars(int count) {
-        StringBuilder stringBuilder = new StringBuilder(Math.Min(Math.Max(count, 0), 0x00010000));
+        StringBuilder stringBuilder = new StringBuilder(Math.Min(Math.Max(count, 0), 65536));
         int readed = 0;
         while (!reader.Eof() && readed < count) {
             stringBuilder.Append(reader.GetNext());
@@ -403,7 +403,7 @@ internal class ImapResponseParser {
         }
         if (c == 'n' || c == 'N') {
             string value = StringDecoder.ᐁ("4") + this.ReadChars(2).ToLower(MailUtils.EnglishCulture);
-            if (value.Length != 0x00000003) {
+            if (value.Length != 3) {
                 throw new IMAP4ParseException(StringDecoder.ᐁ(""));
             }
             if (value == StringDecoder.ᐁ("436")) {
@@ -417,7 +417,7 @@ internal class ImapResponseParser {
     }
     
     private string ReadQuoted() {
-        StringBuilder stringBuilder = new StringBuilder(0x00000040);
+        StringBuilder stringBuilder = new StringBuilder(64);
         while (!reader.Eof()) {
             char c = reader.GetNext();
             if (c == '\\') {
@@ -490,7 +490,7 @@ internal class ImapResponseParser {
 
     private bool ExpectNil(bool required, bool consume, string error) {
         if (this.ExpectAny(StringDecoder.ᐁ("4\u0014"), required, false)) {
-            string word = this.ReadChars(0x00000003).ToLower(MailUtils.EnglishCulture);
+            string word = this.ReadChars(3).ToLower(MailUtils.EnglishCulture);
             if (word != StringDecoder.ᐁ("436")) {
                 for (int i = 0; i < word.Length; i++) {
                     reader.UnGet();
@@ -740,14 +740,14 @@ internal class ImapResponseParser {
             }
         }
         if (flag) {
-            ArrayList arrayList2 = new ArrayList();
+            ArrayList extensions = new ArrayList();
             while (!reader.Eof()) {
                 if (!this.ExpectAny(StringDecoder.ᐁ("rx!4\u0014jkhinolmbc"), false, false)) {
                     break;
                 }
-                arrayList2.Add(this.ReadExtensionData());
+                extensions.Add(this.ReadExtensionData());
             }
-            hashtable[StringDecoder.ᐁ("")] = arrayList2;
+            hashtable[StringDecoder.ᐁ("")] = extensions;
         }
 
         this.Expect(')', true, true, StringDecoder.ᐁ(""));
@@ -897,16 +897,16 @@ internal class ImapResponseParser {
                         this.Expect('>', true, true);
                     }
 
-                    ArrayList arrayList2 = (ArrayList)hashtable[StringDecoder.ᐁ("")];
-                    if (arrayList2 == null) {
-                        hashtable[StringDecoder.ᐁ("")] = arrayList2 = new ArrayList();
+                    ArrayList sections = (ArrayList)hashtable[StringDecoder.ᐁ("")];
+                    if (sections == null) {
+                        hashtable[StringDecoder.ᐁ("")] = sections = new ArrayList();
                     }
 
                     MessageSection messageSection = new MessageSection();
-                    messageSection.ᐁ = sectionName;
-                    messageSection.fw = offset;
-                    messageSection.ᐂ = this.ReadString();
-                    arrayList2.Add(messageSection);
+                    messageSection.Name = sectionName;
+                    messageSection.Offset = offset;
+                    messageSection.Data = this.ReadString();
+                    sections.Add(messageSection);
                 }
             }
             if (this.Expect(')', false, true)) {

@@ -10,16 +10,16 @@ namespace jallaTia.Net.Mail
 		/// <summary>
 		/// Section name
 		/// </summary>
-		public string ᐁ;
+		public string Name;
 
 		/// <summary>
 		/// Offset of the data in the section
 		/// </summary>
-		public int fw;
+		public int Offset;
 
 		/// <summary>
 		/// Data of the section
 		/// </summary>
-		public string ᐂ;
+		public string Data;
 	}
 }
