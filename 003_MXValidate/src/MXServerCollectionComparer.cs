@@ -3,7 +3,6 @@
 /// </summary>
 internal class MXServerCollectionComparer : System.Collections.IComparer
 {
-    [System.Runtime.CompilerServices.SpecialName]
     public static MXServerCollectionComparer GetInstance()
     {
         return instance;
@@ -24,11 +23,9 @@ internal class MXServerCollectionComparer : System.Collections.IComparer
     
     public int Compare(jallaTia.Net.Mail.MXValidate.MXServerCollection a, jallaTia.Net.Mail.MXValidate.MXServerCollection b)
     {
-        // The object casts force a reference comparison, so null checks do not depend on any
-        // equality overload.
-        if ((object) a == null)
+        if (a == null)
         {
-            if ((object) b == null)
+            if (b == null)
             {
                 return 0;
             }
@@ -37,7 +34,7 @@ internal class MXServerCollectionComparer : System.Collections.IComparer
                 return -1;
             }
         }
-        if ((object) b == null)
+        if (b == null)
         {
             return 1;
         }

@@ -4,7 +4,6 @@
 /// </summary>
 internal class MXServerNameComparer : System.Collections.IComparer
 {
-    [System.Runtime.CompilerServices.SpecialName]
     public static MXServerNameComparer GetInstance()
     {
         return instance;

@@ -158,7 +158,7 @@ namespace jallaTia.Net.Mail.MXValidate
             // setters.
             string[] result = new string[addressList.Length];
             
-            for(int index = 0; index <= result.Length - 1; index++)
+            for(int index = 0; index < result.Length; index++)
                 result[index] = addressList[index].ToString();
             
             return result;
@@ -180,10 +180,9 @@ namespace jallaTia.Net.Mail.MXValidate
                 return;
             }
         
-            // The size equals values.Length; for 3 values this gives 3 - 1 + 1 = 3.
-            addressList = new IPAddress[checked((uint) values.Length - 1u + 1u)];
+            addressList = new IPAddress[values.Length];
             
-            for(int index = 0; index <= values.Length - 1; index++)
+            for(int index = 0; index < values.Length; index++)
                 addressList[index] = IPAddress.Parse(values[index]);
         
         }
