@@ -18,7 +18,7 @@ namespace BRIRATOR.QualiLook.Setup.ActiveDirectoryIntegrator
                 // Boolean.Parse accepts only "true" or "false", case-insensitive, with surrounding
                 // whitespace allowed; any other text throws FormatException and nothing is stored.
                 bool useAD = Boolean.Parse(args[0]);
-                AppContext context = (AppContext)AppContext.InitializeNew();
+                AppContext context = AppContext.InitializeNew();
                 context.Settings.Authentication.Type = useAD ? AuthenticationType.ActiveDirectory : AuthenticationType.Embedded;
                 Console.WriteLine("AuthenticationType: {0}", context.Settings.Authentication.Type);
                 // Store only after the type is set, so the saved configuration holds the chosen

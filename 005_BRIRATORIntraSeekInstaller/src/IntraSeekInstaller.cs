@@ -209,7 +209,7 @@ namespace BRIRATOR.IntraSeek.Installer
 
           #region interactive active directory setup
           bool activeDirectoryIntegration = false;
-          ActiveDirectoryIntegrationForm form1;
+          ActiveDirectoryIntegrationForm activeDirectoryForm;
           string exe;
           do
           {
@@ -220,10 +220,10 @@ namespace BRIRATOR.IntraSeek.Installer
 
             try
             {
-              form1 = new ActiveDirectoryIntegrationForm();
+              activeDirectoryForm = new ActiveDirectoryIntegrationForm();
               // Closing the form without OK leaves integration off.
-              if (form1.ShowDialog() == DialogResult.OK)
-                activeDirectoryIntegration = form1.ActiveDirectoryIntegration;
+              if (activeDirectoryForm.ShowDialog() == DialogResult.OK)
+                activeDirectoryIntegration = activeDirectoryForm.ActiveDirectoryIntegration;
             }
             catch (Exception ex)
             {
@@ -274,21 +274,21 @@ namespace BRIRATOR.IntraSeek.Installer
 
           #region configure iis
           // configure iis
-          IisInstallerForm form2;
+          IisInstallerForm iisForm;
           IisWebsite website;
           do
           {
             shouldContinue = false;
             try
             {
-              form2 = new IisInstallerForm();
+              iisForm = new IisInstallerForm();
               // Cancelling this form skips site creation without an error. In that case frontendid
               // is never stored and no site is deleted later.
-              if (form2.ShowDialog() == DialogResult.OK)
+              if (iisForm.ShowDialog() == DialogResult.OK)
               {
                 // A Retry after a failure here creates another site with a new id, because
                 // CreateNew always takes the next free one.
-                website = IisWebsite.CreateNew("IntraSeek", Path.Combine(installdir, "wwwroot"), form2.Parameters.FrontendHostHeader, activeDirectoryIntegration);
+                website = IisWebsite.CreateNew("IntraSeek", Path.Combine(installdir, "wwwroot"), iisForm.Parameters.FrontendHostHeader, activeDirectoryIntegration);
                 website.InstallAspNet();
                 website.CopyScriptMaps(".*");
                 website.Start();
@@ -326,23 +326,23 @@ namespace BRIRATOR.IntraSeek.Installer
               ActiveDs.ADsSecurityUtilityClass ssu = new ActiveDs.ADsSecurityUtilityClass();
               // This reads the file-system security descriptor of the web directory. The numeric
               // arguments must match those passed to SetSecurityDescriptor below.
-              object os = ssu.GetSecurityDescriptor(webPath, 1, 1);
+              object descriptor = ssu.GetSecurityDescriptor(webPath, 1, 1);
 
-              if (os != null)
+              if (descriptor != null)
               {
-                ActiveDs.IADsSecurityDescriptor sdn = (ActiveDs.IADsSecurityDescriptor)os;
+                ActiveDs.IADsSecurityDescriptor sdn = (ActiveDs.IADsSecurityDescriptor)descriptor;
                 ActiveDs.IADsAccessControlList dacl = (ActiveDs.IADsAccessControlList)sdn.DiscretionaryAcl;
 
                 // The entry is added only if no entry of the same type already names ASPNET, so a
                 // rerun does not add a duplicate. The trustee test is a substring match.
-                bool isAdded = true;
+                bool isMissing = true;
                 foreach (ActiveDs.IADsAccessControlEntry ace in dacl)
                 {
                   if (ace.Trustee.IndexOf("ASPNET") != -1 && ace.AceType == 0)
-                    isAdded = false;
+                    isMissing = false;
                 }
 
-                if (isAdded)
+                if (isMissing)
                 {
                   ActiveDs.AccessControlEntryClass ace = new ActiveDs.AccessControlEntryClass();
                   ace.AceType = 0;
@@ -436,14 +436,14 @@ namespace BRIRATOR.IntraSeek.Installer
         shouldContinue = false;
         try
         {
-          XmlDocument xpn = new XmlDocument();
+          XmlDocument document = new XmlDocument();
           // With no resolver, Load resolves no external resources. PreserveWhitespace keeps the
           // file's layout when it is saved.
-          xpn.XmlResolver = null;
-          xpn.PreserveWhitespace = true;
-          xpn.Load(configfile);
+          document.XmlResolver = null;
+          document.PreserveWhitespace = true;
+          document.Load(configfile);
           
-          XmlNode appsettings = xpn.SelectSingleNode("configuration/brirator/qualilook/appSettings");
+          XmlNode appsettings = document.SelectSingleNode("configuration/brirator/qualilook/appSettings");
           appsettings.Attributes["connectionString"].InnerText = connectionString;
           // For example, dst C:\IntraSeek gives C:\IntraSeek\data\index.
           appsettings.Attributes["indexPath"].InnerText = Path.Combine(installdir, @"data\index");
@@ -451,11 +451,11 @@ namespace BRIRATOR.IntraSeek.Installer
           appsettings.Attributes["thumbnailPath"].InnerText = Path.Combine(installdir, @"data\thumbnails");
 
           // write the authentification option for active not intergation in windows mode
-          appsettings = xpn.SelectSingleNode("configuration/system.web/authentication");
+          appsettings = document.SelectSingleNode("configuration/system.web/authentication");
           if(appsettings != null)
             appsettings.Attributes["mode"].InnerText = activeDirectoryIntegration ? "Windows" : "Forms";
           
-          xpn.Save(configfile);
+          document.Save(configfile);
         }
         catch (Exception ex)
         {
