@@ -1,7 +1,10 @@
+using System.Collections;
+using jallaTia.Net.Mail.MXValidate;
+
 /// <summary>
 /// Orders collections by their Domain, ignoring case; a null collection sorts first.
 /// </summary>
-internal class MXServerCollectionComparer : System.Collections.IComparer
+internal class MXServerCollectionComparer : IComparer
 {
     public static MXServerCollectionComparer GetInstance()
     {
@@ -14,14 +17,14 @@ internal class MXServerCollectionComparer : System.Collections.IComparer
     }
 
     
-    int System.Collections.IComparer.Compare(object a, object b)
+    int IComparer.Compare(object a, object b)
     {
-        return this.Compare((jallaTia.Net.Mail.MXValidate.MXServerCollection) a, (jallaTia.Net.Mail.MXValidate.MXServerCollection) b);
+        return this.Compare((MXServerCollection) a, (MXServerCollection) b);
     }
 
 
     
-    public int Compare(jallaTia.Net.Mail.MXValidate.MXServerCollection a, jallaTia.Net.Mail.MXValidate.MXServerCollection b)
+    public int Compare(MXServerCollection a, MXServerCollection b)
     {
         if (a == null)
         {

@@ -1,8 +1,11 @@
+using System.Collections;
+using jallaTia.Net.Mail.MXValidate;
+
 /// <summary>
 /// Orders MX servers by host name, ignoring case, using the shared resolver culture; null sorts
 /// before any server.
 /// </summary>
-internal class MXServerNameComparer : System.Collections.IComparer
+internal class MXServerNameComparer : IComparer
 {
     public static MXServerNameComparer GetInstance()
     {
@@ -15,14 +18,14 @@ internal class MXServerNameComparer : System.Collections.IComparer
     }
 
     
-    int System.Collections.IComparer.Compare(object a, object b)
+    int IComparer.Compare(object a, object b)
     {
-        return this.Compare((jallaTia.Net.Mail.MXValidate.MXServer) a, (jallaTia.Net.Mail.MXValidate.MXServer) b);
+        return this.Compare((MXServer) a, (MXServer) b);
     }
 
 
     
-    public int Compare(jallaTia.Net.Mail.MXValidate.MXServer a, jallaTia.Net.Mail.MXValidate.MXServer b)
+    public int Compare(MXServer a, MXServer b)
     {
         // Two nulls compare equal and a null precedes a non-null, so a sort never dereferences a
         // missing entry.
