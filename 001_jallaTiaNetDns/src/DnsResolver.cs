@@ -736,7 +736,10 @@ namespace jallaTia.Net.Dns
 				stream.Write(request, 0, request.Length);
 				stream.Flush();
 
-				client.Client.Poll(1000 * this.timeout, SelectMode.SelectRead);
+				if(!client.Client.Poll(1000 * this.timeout, SelectMode.SelectRead))
+				{
+					return null;
+				}
 
 				MemoryStream			  ms = new MemoryStream(512);
 				byte[]					 readBuf = new byte[512];

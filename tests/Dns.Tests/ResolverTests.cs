@@ -147,6 +147,38 @@ public class ResolverTests : IClassFixture<Dnsmasq>
 	}
 
 	[Fact]
+	public async Task TcpServerThatStaysSilentIsLeftForUdp()
+	{
+		TcpListener silent = new TcpListener(IPAddress.Loopback, 0);
+		silent.Start(); // takes the connection and never answers
+		int port = ((IPEndPoint)silent.LocalEndpoint).Port;
+		UdpClient udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, port));
+		Task server = Task.Run(() =>
+		{
+			IPEndPoint from = null;
+			byte[] request = udp.Receive(ref from);
+			byte[] response = request.Concat(new byte[] { 0xC0, 12, 0, 1, 0, 1, 0, 0, 0, 60, 0, 4, 10, 9, 9, 9 }).ToArray();
+			response[2] |= 0x80; // a response with one A record
+			response[7] = 1;
+			udp.Send(response, response.Length, from);
+		});
+
+		DnsResolver r = Resolver("127.0.0.1:" + port);
+		r.Timeout = 500;
+		r.ConnectionType = ConnectionType.FirstTCPThenUDP;
+
+		Assert.True(r.Resolve("www.example.test"), r.LastError);
+		await server;
+		udp.Close();
+		Assert.Equal("10.9.9.9", ((ARecord)r.Answers[0]).IPAddress);
+
+		r.ConnectionType = ConnectionType.TCPOnly;
+		Assert.False(r.Resolve("www.example.test"));
+		silent.Stop();
+		Assert.NotEmpty(r.LastError);
+	}
+
+	[Fact]
 	public void NameThatDoesNotExistIsNotResolved()
 	{
 		DnsResolver r = Resolver();
